@@ -1,0 +1,12 @@
+using UnityEngine;
+using GameAnalyticsSDK;
+
+public class GAAequusIntegration
+{
+    /// <summary>
+    /// Empty stub: the callback is stored nowhere and never invoked.
+    /// </summary>
+    public static void ListenForImpressions(System.Action<string, string> callback)
+    {
+    }
+}

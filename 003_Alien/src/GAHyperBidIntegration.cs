@@ -1,0 +1,13 @@
+using System;
+using GameAnalyticsSDK;
+using UnityEngine;
+
+public class GAHyperBidIntegration : MonoBehaviour
+{
+    /// <summary>
+    /// Empty stub: the callback is stored nowhere and never invoked.
+    /// </summary>
+    public static void ListenForImpressions(System.Action<string> callback)
+    {
+    }
+}

@@ -1,0 +1,81 @@
+using Alien;
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using Button = UnityEngine.UI.Button;
+
+/// <summary>
+/// Confirmation popup after the SMS is sent. Resend stays hidden until a countdown runs out.
+/// </summary>
+public class UISentKeyPopup : MonoBehaviour
+{
+    public Button sendAgainButton;
+
+    public Button returnButton;
+
+    public TMP_Text sendRemainingTime;
+
+    public TMP_Text sendButtonText;
+    public TMP_Text MessageText;
+
+    public LoadingBlockController loadingBlockController;
+
+    public Action sendAgain;
+
+    private void Start()
+    {
+        // Resend restarts the countdown before invoking the stored action, then hides itself until
+        // the new countdown ends.
+        sendAgainButton.onClick.AddListener(() => { Initial(); sendAgain?.Invoke(); sendAgainButton.gameObject.SetActive(false); });
+        // Stopping coroutines on return halts the countdown, so resend cannot reappear while the
+        // popup is closed.
+        returnButton.onClick.AddListener(() => { base.gameObject.SetActive(false); StopAllCoroutines(); sendAgainButton.gameObject.SetActive(false); });
+        MessageText.text = CommonUtility.GetDisplayText("SMSSentHint");
+        sendButtonText.text = CommonUtility.GetDisplayText("SendKeyAgainHint");
+    }
+
+    /// <summary>
+    /// Countdown length in seconds.
+    /// </summary>
+    private int currRemainingTime = 60;
+    /// <summary>
+    /// A null action keeps the previously stored resend action.
+    /// </summary>
+    public void Initial(Action action = null)
+    {
+        if (action != null)
+        {
+            sendAgain = action;
+        }
+        MessageText.text = CommonUtility.GetDisplayText("SMSSentHint");
+        currRemainingTime = 60;
+        // Each call starts a new countdown coroutine on top of any still running.
+        StartCoroutine(DisplayRemainingTime());
+    }
+    IEnumerator DisplayRemainingTime()
+    {
+        do
+        {
+            // Ticks once per second from 60 down to 1, then shows the resend button.
+            sendRemainingTime.text = RemainingTimeText(currRemainingTime) + "S" + CommonUtility.GetDisplayText("SendKeyAgainHint");
+            yield return new WaitForSeconds(1f);
+            currRemainingTime--;
+        } while (currRemainingTime > 0);
+        sendAgainButton.gameObject.SetActive(true);
+
+    }
+
+    /// <summary>
+    /// Returns only the seconds component of the TimeSpan.
+    /// </summary>
+    string RemainingTimeText(int time)
+    {
+        var result = "";
+        var timeSpan = new TimeSpan(0, 0, time);
+
+        result += timeSpan.Seconds.ToString();
+        return result;
+    }
+}
