@@ -1,5 +1,4 @@
 using Alien;
-using NORNERIO.Table.Structs;
 using System.Collections;
 using System.Collections.Generic;
 

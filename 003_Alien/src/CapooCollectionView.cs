@@ -6,7 +6,7 @@ public static class CapooCollectionView
     /// Each renderer gets its own property block, which tints it without creating material
     /// instances; opacity goes to _FillPhase, the fill blend amount.
     /// </summary>
-    public static void FillColor(this Renderer[] renderers, Color fillColor, float opacity)
+    public static void FillColor(this Renderer[] renderers, Color fillColor, float opacity = 1f)
     {
         int SHADER_FILL_PROPERTY = Shader.PropertyToID("_FillPhase");
         int SHADER_FILL_COLOR_PROPERTY = Shader.PropertyToID("_FillColor");

@@ -55,8 +55,8 @@ public class CapooViewTutorial : MonoBehaviour
     public Text debugText;
 
 
-    string displayAnimationName = "animation";
-    string hideAllAnimationName = "hide_all";
+    protected string displayAnimationName = "animation";
+    protected string hideAllAnimationName = "hide_all";
     IEnumerator feedButtonImageScaleCoroutine;
     IEnumerator cleanPooButtonImageScaleCoroutine;
     /// <summary>
@@ -568,7 +568,7 @@ public class CapooViewTutorial : MonoBehaviour
             return;
         }
     }
-    public IEnumerator PlayBasicFall(AnimationState.TrackEntryDelegate completeCallBack)
+    public IEnumerator PlayBasicFall(AnimationState.TrackEntryDelegate completeCallBack = null)
     {
         animationNames = new string[] { "jump_down", "pleased", "", "", "bump", "" };
         animationLoops = new bool[] { false, false, true, true, false, true };
@@ -594,7 +594,7 @@ public class CapooViewTutorial : MonoBehaviour
         yield return new WaitForSeconds(baseAnimation.Duration);
     }
 
-    private void SetAnimation(string[] names, bool[] loops, AnimationState.TrackEntryDelegate completeCallBack = null)
+    protected void SetAnimation(string[] names, bool[] loops, AnimationState.TrackEntryDelegate completeCallBack = null)
     {
         // Index 2 is forced to hide_all before the names are applied, so a slot left empty in the
         // new state does not keep the last frame of an old effect.
@@ -650,7 +650,7 @@ public class CapooViewTutorial : MonoBehaviour
         specialEffectAnimation.state.SetAnimation(0, "merge", false);
     }
 
-    public void PlayCapooSound(SoundRef soundRef, bool loop)
+    public void PlayCapooSound(SoundRef soundRef, bool loop = false)
     {
         // Looping sounds replace the source's clip and can be cut by Stop (as on idle); one-shots
         // overlap on top and are not affected by the clip change.

@@ -1,4 +1,3 @@
-using SerializableData;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using NORNERIO.Table;
-using NORNERIO.Table.Structs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

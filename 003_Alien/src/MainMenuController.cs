@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using DesktopMascotMaker;
 using UnityEngine.EventSystems;
 using AK.UI;
-using OKForm;
 using Sirenix.OdinInspector;
 
 public class MainMenuController : MonoBehaviour

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Windows.Forms;
 using DesktopMascotMaker;
 using AK.UI;
-using OKForm;
 using UnityEngine.UI;
 
 public class MainMenuEntranceController : MonoBehaviour

@@ -1,11 +1,7 @@
 using AK.UI;
-using Assets.Scripts;
 using Newtonsoft.Json;
 using Screen = System.Windows.Forms.Screen;
-using cg.web;
-using ProtoTmpl;
 using Sirenix.OdinInspector;
-using SerializableData;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using AK.UI;
 using Sirenix.OdinInspector;
-using OKForm;
 using DG.Tweening;
 
 /// <summary>

@@ -32,7 +32,7 @@ public class SpriteAnimPlayer : MonoBehaviour
     #endregion
 
     #region Main Methods
-    public void Initial(int startFrame)
+    public void Initial(int startFrame = 0)
     {
         if (imgs == null || renderer == null)
             return;

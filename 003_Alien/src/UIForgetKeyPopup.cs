@@ -7,12 +7,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Word = NORNERIO.Table.Structs.Word;
-using Sruccountrycode = NORNERIO.Table.Structs.countrycode;
-using Sruchint = NORNERIO.Table.Structs.hint;
-using Stat = NORNERIO.Table.Structs.stat;
 using Image = UnityEngine.UI.Image;
-using Slider = UnityEngine.UI.Slider;
 
 /// <summary>
 /// Forgotten-key popup. It takes an account and a phone number, lets the user pick a country code,

@@ -5,8 +5,6 @@ using Alien;
 using frame8.Logic.Misc.Other.Extensions;
 using System;
 using UnityEngine.Networking;
-using BestHTTP;
-using AK.CommonLib;
 using NORNERIO.Table;
 
 public static class WebApiManagerExtension

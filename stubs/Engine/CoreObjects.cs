@@ -124,9 +124,12 @@ namespace UnityEngine
         {
             for (var type = src.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true) || EngineProperty(f)))
                         f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
         }
+
+        // The stand-ins' auto-properties stand for the engine's serialized properties.
+        static bool EngineProperty(FieldInfo f) { return f.DeclaringType.Assembly == typeof(Object).Assembly && f.Name.EndsWith("k__BackingField"); }
 
         static object CopyValue(object value, Dictionary<object, object> map, int depth)
         {
@@ -159,6 +162,7 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
+        public static Object FindObjectOfType(Type type) { return FindObjectsOfType<Object>().FirstOrDefault(type.IsInstanceOfType); }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return EngineLoop.AllObjects().Where(g => g.activeInHierarchy)

@@ -165,6 +165,11 @@ namespace UnityEngine
                 p.Readable = p.Writable = true;
                 return p;
             }
+            // A serializable class is written by its fields, also when it is a collection (as the engine does).
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                return typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+            }
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var c = base.CreateObjectContract(objectType);
@@ -227,4 +232,17 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+}
+
+namespace UnityEngine
+{
+    public static class GUIUtility
+    {
+        /// <summary>The system clipboard's text (the windows library's clipboard).</summary>
+        public static string systemCopyBuffer
+        {
+            get { return System.Windows.Forms.Clipboard.GetText(); }
+            set { System.Windows.Forms.Clipboard.SetText(value); }
+        }
+    }
 }

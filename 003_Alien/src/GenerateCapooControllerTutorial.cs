@@ -1,0 +1,57 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The tutorial's desktop characters: a copy of the prefab named by the collect id, under capooParent, its
+/// window in the middle of the primary working area.
+/// </summary>
+public class GenerateCapooControllerTutorial : MonoBehaviour
+{
+    public static GenerateCapooControllerTutorial Instance { get; private set; }
+
+    public Transform capooParent;
+    public List<GameObject> capooPrefabs;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    public void OnGenerateCapoo(string collectID)
+    {
+        var capoo = Instantiate(capooPrefabs.First(p => p.name == collectID), capooParent).GetComponent<CapooControllerTutorial>();
+        capoo.name = collectID;
+        var area = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
+        capoo.cameraController.Left = area.X + (area.Width - capoo.cameraController.MascotFormSize.Width) / 2;
+        capoo.cameraController.Top = area.Y + (area.Height - capoo.cameraController.MascotFormSize.Height) / 2;
+    }
+
+    public int CurrentCapoosCount()
+    {
+        return capooParent.childCount;
+    }
+
+    public void OnClearCapoo()
+    {
+        foreach (var capoo in capooParent.GetComponentsInChildren<CapooControllerTutorial>())
+            StartCoroutine(Recycle(capoo));
+    }
+
+    public void OnClearCapoo(string collectID)
+    {
+        foreach (var capoo in capooParent.GetComponentsInChildren<CapooControllerTutorial>().Where(c => c.name == collectID))
+            StartCoroutine(Recycle(capoo));
+    }
+
+    /// <summary>The character leaves capooParent at once, plays its recycle and goes when that has played.</summary>
+    IEnumerator Recycle(CapooControllerTutorial capoo)
+    {
+        capoo.actionPlayer.End();
+        capoo.transform.SetParent(null);
+        capoo.status = CapooStatus.recyle;
+        yield return new WaitForSeconds(capoo.capooRecyleAnimationDuration);
+        Destroy(capoo.gameObject);
+    }
+}

@@ -1,0 +1,96 @@
+// The scenes, built in code as the scene files would hold them (art is blank). Each scene's windows
+// start hidden where the game shows them itself.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using TMPro;
+
+namespace Start
+{
+    public static class Scenes
+    {
+        public const string Boot = "BootScene";
+
+        public static void Register()
+        {
+            SceneManager.Register(Boot, BuildBoot);
+            SceneManager.Register("LoginScene", BuildLogin);
+            SceneManager.Register("AIScene", AIScene.Build);
+        }
+
+        /// <summary>The table files shipped beside the program.</summary>
+        public static string TableFile(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tables", name + ".json"); }
+
+        /// <summary>What every scene holds: the scene loader and the web API (both kept across scenes), and a UI canvas.</summary>
+        static GameObject Common(Wiring w)
+        {
+            var managers = w.Root("Managers");
+            managers.AddComponent<LoadScenesManager>();
+            managers.AddComponent<WebApiManager>();
+            w.Root("EventSystem").AddComponent<EventSystem>();
+            var canvas = w.Root("Canvas");
+            canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
+            canvas.AddComponent<GraphicRaycaster>();
+            w.concrete[typeof(Graphic)] = typeof(TextMeshProUGUI);
+            w.concrete[typeof(TMP_Text)] = typeof(TextMeshProUGUI);
+            return canvas;
+        }
+
+        /// <summary>An input field with its placeholder text.</summary>
+        static void Placeholder(params TMP_InputField[] fields)
+        {
+            foreach (var f in fields)
+                if (f.placeholder == null) f.placeholder = Child<TextMeshProUGUI>(f.gameObject, "Placeholder");
+        }
+
+        static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            go.AddComponent<RectTransform>();
+            return go.AddComponent<T>();
+        }
+
+        static void Hide(params Component[] components) { foreach (var c in components) c.gameObject.SetActive(false); }
+
+        static void BuildBoot()
+        {
+            var w = new Wiring();
+            var canvas = Common(w);
+            var boot = w.Add<GameBoot>(canvas);
+            boot.tablesUrl = Program.TablesUrl;
+            Hide(boot.fadingScreen.LoadingPanel.transform, boot.defaultLanguageSelectController, boot.hintSimpleView);
+            w.Activate();
+        }
+
+        static void BuildLogin()
+        {
+            var w = new Wiring();
+            var canvas = Common(w);
+            var login = w.Add<LoginController>(canvas);
+            login.countryCodeTable = new TextAsset(File.ReadAllText(TableFile("countrycodes")));
+            var popup = w.Add<UIForgetKeyPopup>(canvas);
+            login.forgetKeyView = popup.view;
+            var view = popup.view;
+            Placeholder(login.view.accountInputText, login.view.passwordInputText, view.accountInputText, view.phoneInputText);
+            view.countryCodeText.text = "TW+886";
+            // The country picker's opener, and the list's item template (a scene object, so it can point into the popup).
+            var picker = Child<Button>(view.gameObject, "CountryCodeButton");
+            picker.onClick.AddListener(popup.SetCountryListData);
+            var item = Child<CountryListAdapterItem>(view.countryListAdapter.gameObject, "CountryItem");
+            item.button = item.gameObject.AddComponent<Button>();
+            item.countryText = view.countryCodeText;
+            item.selectCountryPopupView = view.selectCountryPopupView;
+            Child<TextMeshProUGUI>(item.gameObject, "CountryNameText");
+            Child<TextMeshProUGUI>(item.gameObject, "CountryCodeText");
+            item.gameObject.SetActive(false);
+            view.countryListAdapter.Parameters.ItemPrefab = (RectTransform)item.transform;
+            view.countryListAdapter.Parameters.Content = (RectTransform)Child<RectTransform>(view.countryListAdapter.gameObject, "Content").transform;
+            Hide(view, login.loadingBlockController, login.view.hintSimpleView, login.view.hintConfirmView, popup.sentKeyPopup, popup.sentKeyPopup.sendAgainButton);
+            w.Activate();
+        }
+    }
+}
