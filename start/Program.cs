@@ -10,7 +10,7 @@ namespace Start
     public static class Program
     {
         /// <summary>The table server's address: the second argument, else STANDIN_TABLES_URL, else this machine's stand-in.</summary>
-        public static string TablesUrl = "http://127.0.0.1:5080/";
+        public static string TablesUrl = "http://127.0.0.1:5080/tables/";
 
         [STAThread]
         public static int Main(string[] args)

@@ -19,13 +19,14 @@ namespace Start
             SceneManager.Register(Boot, BuildBoot);
             SceneManager.Register("LoginScene", BuildLogin);
             SceneManager.Register("AIScene", AIScene.Build);
+            SceneManager.Register("MainScene", MainScene.Build);
         }
 
         /// <summary>The table files shipped beside the program.</summary>
         public static string TableFile(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tables", name + ".json"); }
 
         /// <summary>What every scene holds: the scene loader and the web API (both kept across scenes), and a UI canvas.</summary>
-        static GameObject Common(Wiring w)
+        internal static GameObject Common(Wiring w)
         {
             var managers = w.Root("Managers");
             managers.AddComponent<LoadScenesManager>();
@@ -62,6 +63,7 @@ namespace Start
             var canvas = Common(w);
             var boot = w.Add<GameBoot>(canvas);
             boot.tablesUrl = Program.TablesUrl;
+            foreach (var logo in boot.fadingScreen.fadingCanvasLogos) logo.alpha = 0;
             Hide(boot.fadingScreen.LoadingPanel.transform, boot.defaultLanguageSelectController, boot.hintSimpleView);
             w.Activate();
         }
@@ -77,6 +79,8 @@ namespace Start
             var view = popup.view;
             Placeholder(login.view.accountInputText, login.view.passwordInputText, view.accountInputText, view.phoneInputText);
             view.countryCodeText.text = "TW+886";
+            login.view.loginConfirmButton.interactable = false;
+            view.WebsiteButton.transform.SetParent(view.WebsiteButtonLayout.transform, false);
             // The country picker's opener, and the list's item template (a scene object, so it can point into the popup).
             var picker = Child<Button>(view.gameObject, "CountryCodeButton");
             picker.onClick.AddListener(popup.SetCountryListData);
@@ -89,7 +93,7 @@ namespace Start
             item.gameObject.SetActive(false);
             view.countryListAdapter.Parameters.ItemPrefab = (RectTransform)item.transform;
             view.countryListAdapter.Parameters.Content = (RectTransform)Child<RectTransform>(view.countryListAdapter.gameObject, "Content").transform;
-            Hide(view, login.loadingBlockController, login.view.hintSimpleView, login.view.hintConfirmView, popup.sentKeyPopup, popup.sentKeyPopup.sendAgainButton);
+            Hide(view, view.SendButton, view.WebsiteButtonLayout.transform, login.loadingBlockController, login.view.hintSimpleView, login.view.hintConfirmView, popup.sentKeyPopup, popup.sentKeyPopup.sendAgainButton);
             w.Activate();
         }
     }

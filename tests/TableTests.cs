@@ -33,7 +33,7 @@ namespace Tests
             Assert.Equal("http://127.0.0.1:5080", TableManager.Instance.appsettingsTable.Public[0].accountServerUrl);
             Assert.Equal("v1", TableManager.Instance.appsettingsTable.Public[0].TableVer);
             var first = TableManager.Instance.capooinfoTable[0];
-            Assert.Same(first, CapooInfoHelper.GetByID(first.id));
+            Assert.Equal(first.body, CapooInfoHelper.GetByID(first.id).body);
             Assert.NotNull(ConstStringHelper.GetByID("LanguageName"));
             Assert.NotEmpty(TableManager.Instance.achievementnamesTable);
         }

@@ -25,6 +25,32 @@ namespace Tests
             if (server == null) server = StandIn.StandInServer.Start(Port, TablesDir);
         }
 
+        /// <summary>Every table, as the boot would have downloaded it.</summary>
+        public static void LoadTables()
+        {
+            foreach (NORNERIO.Table.TableManager.TableName name in Enum.GetValues(typeof(NORNERIO.Table.TableManager.TableName)))
+            {
+                NORNERIO.Table.TableManager.Apply(name, File.ReadAllText(Path.Combine(TablesDir, NORNERIO.Table.TableManager.GetTableFileName(name) + ".json")));
+                NORNERIO.Table.TableManager.SetHelper(name);
+            }
+        }
+
+        /// <summary>Loads a scene of the start program and runs its first frame.</summary>
+        public static void LoadScene(string name)
+        {
+            Start.Scenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+            EngineLoop.Step(0.02f);
+            EngineLoop.Step(0.02f);
+        }
+
+        /// <summary>What a login leaves behind (tries behind the login begin here; the licence check itself always refuses).</summary>
+        public static void LoggedIn(string token = "test-token")
+        {
+            LocalDataRecord.SetLoginTokenRecordInfo(token);
+            LocalDataRecord.SetTutorialDoneInfo(true);
+        }
+
         class Runner : MonoBehaviour { }
 
         /// <summary>Runs a coroutine on the frame loop until it ends; false when it did not end in time.</summary>

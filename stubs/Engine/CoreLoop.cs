@@ -64,7 +64,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
         internal int waitFrame;
-        internal float resumeTime;
+        internal double resumeTime;
         internal bool done;
         internal Coroutine(MonoBehaviour owner, IEnumerator root) { this.owner = owner; this.root = root; stack.Push(root); }
     }
@@ -74,6 +74,8 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; internal set; }
+        // Game time summed in double, so that waits stay exact however long the loop has run.
+        internal static double clock;
         public static float unscaledTime { get { return time; } }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
@@ -104,7 +106,8 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.deltaTime = dt * Time.timeScale;
-            Time.time += Time.deltaTime;
+            Time.clock += Time.deltaTime;
+            Time.time = (float)Time.clock;
             Time.frameCount++;
             BeforeFrame?.Invoke();
             while (posted.TryDequeue(out var action)) action();
@@ -293,7 +296,7 @@ namespace UnityEngine
             if (endOfFrame) return false;
             if (w is Coroutine other) return other.done;
             if (w is AsyncOperation op) return op.isDone;
-            if (w is WaitForSeconds) return Time.time >= co.resumeTime - 1e-5f && Time.frameCount > co.waitFrame;
+            if (w is WaitForSeconds) return Time.clock >= co.resumeTime - 1e-5 && Time.frameCount > co.waitFrame;
             if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= co.resumeTime;
             return Time.frameCount > co.waitFrame;
         }
@@ -317,7 +320,7 @@ namespace UnityEngine
                 co.waitingOn = cur;
                 co.waitFrame = Time.frameCount;
                 if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
-                if (cur is WaitForSeconds ws) co.resumeTime = Time.time + ws.seconds;
+                if (cur is WaitForSeconds ws) co.resumeTime = Time.clock + ws.seconds;
                 else if (cur is WaitForSecondsRealtime wr) co.resumeTime = Time.realtimeSinceStartup + wr.seconds;
                 return;
             }

@@ -154,11 +154,19 @@ namespace UnityEngine
                     foreach (var item in (IList)value) list.Add(CopyValue(item, map, depth + 1));
                 return list;
             }
-            if (!type.IsSerializable || type.IsValueType || value is IDictionary) return value;
+            if (!Serializable(type) || type.IsValueType || value is IDictionary) return value;
             var clone = Activator.CreateInstance(type, true);
             map[value] = clone;
             CopySerialized(value, clone, map);
             return clone;
+        }
+
+        // A serializable class, or a subclass of one (as a list of a serializable base holds its subclasses).
+        static bool Serializable(Type type)
+        {
+            for (; type != null && type != typeof(object); type = type.BaseType)
+                if (type.IsSerializable) return true;
+            return false;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }

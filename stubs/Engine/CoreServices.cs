@@ -145,7 +145,6 @@ namespace UnityEngine
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-            if (objectToOverwrite is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }
 
         sealed class FieldResolver : DefaultContractResolver

@@ -30,11 +30,16 @@ namespace UnityEngine
         }
         public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
 
+        // A canvas lies on the screen wherever the object holding it is: positions count from the outermost canvas's parent.
         internal bool ContainsScreenPoint(Vector2 point)
         {
             var s = lossyScale;
             float w = Math.Abs(sizeDelta.x * s.x), h = Math.Abs(sizeDelta.y * s.y);
-            return new Rect(position.x - w / 2, position.y - h / 2, w, h).Contains(point);
+            Transform holder = null;
+            for (var t = (Transform)this; t != null; t = t.parent)
+                if (t.GetComponent<Canvas>() != null) holder = t.parent;
+            var p = holder != null ? position - holder.position : position;
+            return new Rect(p.x - w / 2, p.y - h / 2, w, h).Contains(point);
         }
     }
 
