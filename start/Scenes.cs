@@ -20,6 +20,7 @@ namespace Start
             SceneManager.Register("LoginScene", BuildLogin);
             SceneManager.Register("AIScene", AIScene.Build);
             SceneManager.Register("MainScene", MainScene.Build);
+            SceneManager.Register("TutorialScene", TutorialScene.Build);
         }
 
         /// <summary>The table files shipped beside the program.</summary>

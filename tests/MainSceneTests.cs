@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -22,6 +21,7 @@ namespace Tests
 
         public MainSceneTests()
         {
+
             TestHost.EnsureServer();
             TestHost.LoadTables();
             TestHost.LoggedIn();
@@ -57,7 +57,10 @@ namespace Tests
         {
             var seen = new List<CapooStatus> { c.status };
             for (int i = 0; i < 250 && seen.Last() != CapooStatus.idle; i++)
-                if (EngineLoop.Step(0.02f) is var _ && seen.Last() != c.status) seen.Add(c.status);
+            {
+                EngineLoop.Step(0.02f);
+                if (seen.Last() != c.status) seen.Add(c.status);
+            }
             return string.Join(" ", seen.Skip(1));
         }
 
@@ -164,8 +167,10 @@ namespace Tests
             Mouse(w, "MouseDown", Left, 100, 100);
             Run(0.06f);
             Assert.Equal(CapooStatus.drag, c.status);
+            var before = w.Top;
             Mouse(w, "MouseMove", Left, 100, 100 + lift);
             Run(0.06f);
+            Assert.Equal(before + lift, w.Top);
             Follows(c);
             Mouse(w, "MouseMove", Left, 110, 80);
             Run(0.04f);
@@ -292,7 +297,10 @@ namespace Tests
             var before = info.appUserInfo;
             var a = Summon();
             var b = Summon("capoo_002");
-            Assert.True(EngineLoop.RunUntil(() => info.appUserInfo != before, 0.02f, 10000));
+            // No coupon to draw with, once the scene has read the user's info.
+            var okk = EngineLoop.RunUntil(() => info.appUserInfo != before, 0.02f, 10000);
+            System.IO.File.WriteAllText("/tmp/mst/net.txt", $"{okk} sends {UnityEngine.Networking.UnityWebRequest.sends} got {UnityEngine.Networking.UnityWebRequest.got} sent {UnityEngine.Networking.UnityWebRequest.sent} {UnityEngine.Networking.UnityWebRequest.lastSent}");
+            Assert.True(okk);
             info.appUserInfo.gacha_count = 0;
             DragBy(b, 400, 0);
             Mouse(b.cameraController, "MouseMove", Left, 100 - 400, 100);

@@ -24,8 +24,10 @@ public class GenerateCapooControllerTutorial : MonoBehaviour
         var capoo = Instantiate(capooPrefabs.First(p => p.name == collectID), capooParent).GetComponent<CapooControllerTutorial>();
         capoo.name = collectID;
         var area = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
-        capoo.cameraController.Left = area.X + (area.Width - capoo.cameraController.MascotFormSize.Width) / 2;
-        capoo.cameraController.Top = area.Y + (area.Height - capoo.cameraController.MascotFormSize.Height) / 2;
+        var window = capoo.cameraController;
+        window.Left = area.X + (area.Width - window.MascotFormSize.Width) / 2;
+        // The character's Start takes the window's Top as its world y (up), which the window then shows flipped.
+        window.Top = window.ScreenHeight - (area.Y + (area.Height - window.MascotFormSize.Height) / 2);
     }
 
     public int CurrentCapoosCount()

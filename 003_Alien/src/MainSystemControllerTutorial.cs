@@ -77,7 +77,6 @@ public class MainSystemControllerTutorial : MonoBehaviour
         switch (phase)
         {
             case 1:
-                mainMenuController.TabSwitch(1);
                 DisplayMainMenu(true);
                 break;
             case 4:
@@ -114,13 +113,16 @@ public class MainSystemControllerTutorial : MonoBehaviour
         }
     }
 
-    /// <summary>Shows the menu with its enter effect and hides the entrance, or the reverse.</summary>
+    /// <summary>Shows the menu on its collection tab with its enter effect and hides the entrance, or the reverse.</summary>
     public void DisplayMainMenu(bool display)
     {
         mainMenuController.DisplayMainMenu(display);
         mainMenuEntranceController.DisplayMainEntranceMenu(!display);
         if (display)
+        {
+            mainMenuController.TabSwitch(1);
             mainMenuController.OnEnterMainMenu();
+        }
     }
 
     /// <summary>The merge's draw, kept locally: uses the coupon, acquires the character as new and shows the receive window.</summary>

@@ -75,17 +75,20 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            Task.Run(() => Send()).ContinueWith(t => { finished = true; EngineLoop.Post(op.Finish); });
+            Task.Run(() => Send()).ContinueWith(t => { System.Threading.Interlocked.Increment(ref sent); finished = true; EngineLoop.Post(op.Finish); }, TaskScheduler.Default);
             return op;
         }
 
+        public static int sends, sent, got; public static string lastSent = "";
         void Send()
         {
+            System.Threading.Interlocked.Increment(ref sends);
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = method;
                 request.Proxy = null;
+                request.KeepAlive = false;
                 if (timeout > 0) request.Timeout = request.ReadWriteTimeout = timeout * 1000;
                 foreach (var h in headers)
                 {
@@ -97,9 +100,11 @@ namespace UnityEngine.Networking
                     request.ContentLength = uploadHandler.bytes.Length;
                     using (var s = request.GetRequestStream()) s.Write(uploadHandler.bytes, 0, uploadHandler.bytes.Length);
                 }
+                lastSent += "[req " + url + "]";
                 HttpWebResponse response;
                 try { response = (HttpWebResponse)request.GetResponse(); }
                 catch (WebException e) when (e.Response is HttpWebResponse r) { response = r; }
+                System.Threading.Interlocked.Increment(ref got);
                 using (response)
                 {
                     responseCode = (long)response.StatusCode;
@@ -113,6 +118,7 @@ namespace UnityEngine.Networking
             }
             catch (Exception e)
             {
+                lastSent += e.Message;
                 isNetworkError = true;
                 error = e is WebException we && we.Status == WebExceptionStatus.Timeout ? "Request timeout" : "Cannot connect to destination host";
             }

@@ -1,0 +1,114 @@
+// The tutorial scene: the tutorial's system with its windows (dialog, hint, main menu with the collection and
+// settings tabs, its entrance, the receive window), the sounds, the characters' generator with one prefab per
+// character of the tutorial's collection, and those characters' previews as the build's Resources.
+using System.Linq;
+using DesktopMascotMaker;
+using Spine.Unity;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Start
+{
+    public static class TutorialScene
+    {
+        static GameObject previews;
+
+        public static void Build()
+        {
+            var w = new Wiring();
+            w.unshared.Add(typeof(CapooInput));
+            var canvas = Scenes.Common(w);
+            w.Get<SoundManager>(canvas).sounds = null;
+            var system = w.Add<MainSystemControllerTutorial>(canvas);
+            var ids = system.tutorialCollectionData.Select(c => c.collect_id).ToList();
+            Previews(ids);
+            var holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            var generate = w.Root("GenerateCapoo").AddComponent<GenerateCapooControllerTutorial>();
+            generate.capooParent = w.Root("Capoos").transform;
+            generate.capooPrefabs = ids.Select(id => Character(holder, id)).ToList();
+
+            var menu = system.mainMenuController;
+            var receive = system.receiveHintController;
+            var settings = menu.systemSettingController.view;
+            Input(menu.UIInput, menu.cameraController);
+            Input(system.mainMenuEntranceController.UIInput, system.mainMenuEntranceController.cameraController);
+            Input(receive.UIInput, receive.thisCamera);
+            Input(system.hintController.UIInput, system.hintController.cameraController);
+            foreach (var window in new[] { menu.cameraController, receive.thisCamera, system.dialogController.cameraController, system.hintController.cameraController })
+                window.enabled = false;
+            // Each tab's controller lives in its tab; the done view holds its confirm button.
+            menu.collectionController.transform.SetParent(menu.view.collectionTab.transform, false);
+            menu.systemSettingController.transform.SetParent(menu.view.systemSettingTab.transform, false);
+            menu.tutorialDoneConfirmButton.transform.SetParent(menu.tutorialDoneView.transform, false);
+            settings.userManualController.clientVersion = new ClientVersion { versionInfo = { clientVersion = Application.version } };
+            var hidden = new Component[] { system.dialogController.capooAvatar02, receive.confirmButton, menu.hintMessageView, settings.hintConfirmView, settings.userManualController }
+                .Select(c => c.gameObject).Concat(new[] { menu.view.collectionTab, menu.view.systemSettingTab, settings.creditView });
+            foreach (var node in menu.collectionController.view.collectionNodes)
+                hidden = hidden.Concat(new[] { node.summonedBackground, node.recycleButton.gameObject });
+            foreach (var go in hidden) go.SetActive(false);
+            w.Activate();
+        }
+
+        /// <summary>The input of a window forwards that window's mouse events.</summary>
+        static void Input(CapooInput input, CharacterCameraController window)
+        {
+            Object.DestroyImmediate(input.mascotmaker.gameObject);
+            input.mascotmaker = window;
+        }
+
+        static T Part<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A desktop character: its body and collider on the controller's object, the view's parts (the hat and
+        /// back objects are their skeletons' objects), its window (opens when the copy wakes), the UI window with
+        /// its input, and the mouse hint hidden until the tutorial plays it.
+        /// </summary>
+        static GameObject Character(GameObject holder, string id)
+        {
+            var w = new Wiring { listCount = 5 };
+            // The tutorial's view is driven by CapooControllerTutorial, not by a CapooController.
+            w.concrete[typeof(CapooController)] = typeof(Object);
+            var go = new GameObject(id);
+            go.transform.SetParent(holder.transform, false);
+            var capoo = go.AddComponent<CapooControllerTutorial>();
+            capoo.characterRigidbody = go.AddComponent<Rigidbody2D>();
+            capoo.characterRigidbody.gravityScale = 0;
+            capoo.characterCollider = go.AddComponent<CapsuleCollider2D>();
+            capoo.characterCollider.size = new Vector2(100, 150);
+            capoo.capooMove = go.AddComponent<CapooMove>();
+            capoo.actionPlayer = go.AddComponent<ActionPlayer>();
+            var view = capoo.capooView = Part<CapooViewTutorial>(go, "CapooView");
+            view.hatAnimation = Part<SkeletonAnimation>(view.gameObject, "Hat");
+            view.backAnimation = Part<SkeletonAnimation>(view.gameObject, "Back");
+            view.hatObject = view.hatAnimation.gameObject;
+            view.backObject = view.backAnimation.gameObject;
+            w.Fill(capoo);
+            w.Fill(view);
+            capoo.UIcameraController.enabled = false;
+            Input(capoo.UIInput, capoo.UIcameraController);
+            capoo.mouse.gameObject.SetActive(false);
+            return go;
+        }
+
+        /// <summary>What Resources.Load(collectID) gives: the character's skeleton with its talk bubble (off until a new gain shows it).</summary>
+        static void Previews(System.Collections.Generic.IEnumerable<string> ids)
+        {
+            if (previews) return;
+            previews = new GameObject("Resources");
+            previews.SetActive(false);
+            Object.DontDestroyOnLoad(previews);
+            foreach (var id in ids)
+            {
+                var preview = Part<SkeletonAnimation>(previews, id).gameObject;
+                Part<SkeletonAnimation>(preview, "Spine GameObject (char_talk)").GetComponent<MeshRenderer>().enabled = false;
+                Resources.Register(id, () => preview);
+            }
+        }
+    }
+}
