@@ -24,20 +24,15 @@ namespace Start
             w.Get<MainSystemController>(canvas);
             // The other parts' builders go here, one line each, e.g. MainSceneMenu.Add(w, canvas); they reach the
             // scene's instances through w.Get<T>(canvas).
+            MainSceneAchievements.Add(w, canvas);
+            MainSceneMenu.Add(w, canvas);
             w.Activate();
-        }
-
-        static T Part<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
         }
 
         /// <summary>A button of the UI window: an image with its pointer events, hidden until the game shows it.</summary>
         static void UIButton(GameObject canvas, string name)
         {
-            var image = Part<Image>(canvas, name);
+            var image = Scenes.Part<Image>(canvas, name);
             ((RectTransform)image.transform).sizeDelta = new Vector2(64, 64);
             image.transform.localPosition = new Vector3(0, -60, 0);
             image.gameObject.AddComponent<UIPointerEventHandler>();
@@ -64,19 +59,19 @@ namespace Start
             var player = go.AddComponent<ActionPlayer>();
             player.enabled = false;
             player.actions.AddRange(new BaseAction[] { new CapooRandomWait(), new CapooRandomMove(), new CapooRandomHungry() });
-            var view = Part<CapooView>(go, "CapooView");
+            var view = Scenes.Part<CapooView>(go, "CapooView");
             view.controller = capoo;
             var resources = go.AddComponent<ResourceController>();
             resources.capooView = view;
             resources.Collider = collider;
             typeof(ResourceController).GetField("capooController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(resources, capoo);
 
-            var window = Part<CharacterCameraController>(go, "CharacterCamera");
+            var window = Scenes.Part<CharacterCameraController>(go, "CharacterCamera");
             window.enabled = false;
-            var ui = Part<CharacterCameraController>(go, "UICamera");
+            var ui = Scenes.Part<CharacterCameraController>(go, "UICamera");
             ui.enabled = false;
             ui.DragMove = false;
-            var uiCanvas = Part<GraphicRaycaster>(ui.gameObject, "UICanvas");
+            var uiCanvas = Scenes.Part<GraphicRaycaster>(ui.gameObject, "UICanvas");
             var rect = (RectTransform)uiCanvas.transform;
             rect.sizeDelta = new Vector2(ui.MascotFormSize.x, ui.MascotFormSize.y);
             rect.localPosition = new Vector3(ui.MascotFormSize.x / 2, ui.MascotFormSize.y / 2, 0);
@@ -96,7 +91,7 @@ namespace Start
             capoo.UIcameraController = ui;
             capoo.UIInput = input;
 
-            var status = Part<SimpleCapooStatusView>(go, "StatusView");
+            var status = Scenes.Part<SimpleCapooStatusView>(go, "StatusView");
             status.capoo = capoo;
             w.Fill(status);
             status.debugText.gameObject.SetActive(false);

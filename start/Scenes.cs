@@ -50,13 +50,24 @@ namespace Start
 
         static T Child<T>(GameObject parent, string name) where T : Component
         {
+            return Part<RectTransform>(parent, name).gameObject.AddComponent<T>();
+        }
+
+        internal static T Part<T>(GameObject parent, string name) where T : Component
+        {
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
-            go.AddComponent<RectTransform>();
             return go.AddComponent<T>();
         }
 
-        static void Hide(params Component[] components) { foreach (var c in components) c.gameObject.SetActive(false); }
+        /// <summary>The input of a window forwards that window's mouse events.</summary>
+        internal static void Input(CapooInput input, DesktopMascotMaker.CharacterCameraController window)
+        {
+            UnityEngine.Object.DestroyImmediate(input.mascotmaker.gameObject);
+            input.mascotmaker = window;
+        }
+
+        internal static void Hide(params Component[] components) { foreach (var c in components) c.gameObject.SetActive(false); }
 
         static void BuildBoot()
         {

@@ -2,7 +2,6 @@
 // settings tabs, its entrance, the receive window), the sounds, the characters' generator with one prefab per
 // character of the tutorial's collection, and those characters' previews as the build's Resources.
 using System.Linq;
-using DesktopMascotMaker;
 using Spine.Unity;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -31,10 +30,10 @@ namespace Start
             var menu = system.mainMenuController;
             var receive = system.receiveHintController;
             var settings = menu.systemSettingController.view;
-            Input(menu.UIInput, menu.cameraController);
-            Input(system.mainMenuEntranceController.UIInput, system.mainMenuEntranceController.cameraController);
-            Input(receive.UIInput, receive.thisCamera);
-            Input(system.hintController.UIInput, system.hintController.cameraController);
+            Scenes.Input(menu.UIInput, menu.cameraController);
+            Scenes.Input(system.mainMenuEntranceController.UIInput, system.mainMenuEntranceController.cameraController);
+            Scenes.Input(receive.UIInput, receive.thisCamera);
+            Scenes.Input(system.hintController.UIInput, system.hintController.cameraController);
             foreach (var window in new[] { menu.cameraController, receive.thisCamera, system.dialogController.cameraController, system.hintController.cameraController })
                 window.enabled = false;
             // Each tab's controller lives in its tab; the done view holds its confirm button.
@@ -48,20 +47,6 @@ namespace Start
                 hidden = hidden.Concat(new[] { node.summonedBackground, node.recycleButton.gameObject });
             foreach (var go in hidden) go.SetActive(false);
             w.Activate();
-        }
-
-        /// <summary>The input of a window forwards that window's mouse events.</summary>
-        static void Input(CapooInput input, CharacterCameraController window)
-        {
-            Object.DestroyImmediate(input.mascotmaker.gameObject);
-            input.mascotmaker = window;
-        }
-
-        static T Part<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
         }
 
         /// <summary>
@@ -83,15 +68,15 @@ namespace Start
             capoo.characterCollider.size = new Vector2(100, 150);
             capoo.capooMove = go.AddComponent<CapooMove>();
             capoo.actionPlayer = go.AddComponent<ActionPlayer>();
-            var view = capoo.capooView = Part<CapooViewTutorial>(go, "CapooView");
-            view.hatAnimation = Part<SkeletonAnimation>(view.gameObject, "Hat");
-            view.backAnimation = Part<SkeletonAnimation>(view.gameObject, "Back");
+            var view = capoo.capooView = Scenes.Part<CapooViewTutorial>(go, "CapooView");
+            view.hatAnimation = Scenes.Part<SkeletonAnimation>(view.gameObject, "Hat");
+            view.backAnimation = Scenes.Part<SkeletonAnimation>(view.gameObject, "Back");
             view.hatObject = view.hatAnimation.gameObject;
             view.backObject = view.backAnimation.gameObject;
             w.Fill(capoo);
             w.Fill(view);
             capoo.UIcameraController.enabled = false;
-            Input(capoo.UIInput, capoo.UIcameraController);
+            Scenes.Input(capoo.UIInput, capoo.UIcameraController);
             capoo.mouse.gameObject.SetActive(false);
             return go;
         }
@@ -105,8 +90,8 @@ namespace Start
             Object.DontDestroyOnLoad(previews);
             foreach (var id in ids)
             {
-                var preview = Part<SkeletonAnimation>(previews, id).gameObject;
-                Part<SkeletonAnimation>(preview, "Spine GameObject (char_talk)").GetComponent<MeshRenderer>().enabled = false;
+                var preview = Scenes.Part<SkeletonAnimation>(previews, id).gameObject;
+                Scenes.Part<SkeletonAnimation>(preview, "Spine GameObject (char_talk)").GetComponent<MeshRenderer>().enabled = false;
                 Resources.Register(id, () => preview);
             }
         }

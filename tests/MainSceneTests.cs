@@ -1,27 +1,25 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using DesktopMascotMaker;
 using NORNERIO.Table;
 using UnityEngine;
 using Xunit;
 using Forms = System.Windows.Forms;
 using Random = UnityEngine.Random;
+using static Tests.TestHost;
 
 namespace Tests
 {
     /// <summary>Issue 7: the characters on the desktop, in MainScene behind the login.</summary>
     public class MainSceneTests
     {
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         const Forms.MouseButtons Left = Forms.MouseButtons.Left, Right = Forms.MouseButtons.Right;
         static GameParameter P { get { return TableManager.Instance.gameparameterTable[0]; } }
         static GenerateCapooController Generate { get { return GenerateCapooController.Instance; } }
 
         public MainSceneTests()
         {
-
             TestHost.EnsureServer();
             TestHost.LoadTables();
             TestHost.LoggedIn();
@@ -34,22 +32,6 @@ namespace Tests
         }
 
         static void Run(float seconds) { EngineLoop.RunFor(seconds, 0.02f); }
-
-        static CapooController Summon(string id = "capoo_001")
-        {
-            Generate.OnGenerateCapoo(id);
-            var c = Generate.capooParent.GetComponentsInChildren<CapooController>().Last();
-            Assert.True(EngineLoop.RunUntil(() => c.cameraController.IsRender() && c.status == CapooStatus.idle, 0.02f, 5000));
-            return c;
-        }
-
-        /// <summary>Raises a mouse event of the window's form, as the desktop would.</summary>
-        static void Mouse(CharacterCameraController window, string name, Forms.MouseButtons button, int x, int y)
-        {
-            var form = typeof(CharacterCameraController).GetField("form", Any).GetValue(window);
-            typeof(Forms.Control).GetMethod("On" + name, Any, null, new[] { typeof(Forms.MouseEventArgs) }, null)
-                .Invoke(form, new object[] { new Forms.MouseEventArgs(button, 1, x, y, 0) });
-        }
 
         static void Hover(CharacterCameraController window) { Forms.Cursor.Position = new Point(window.Left + 100, window.Top + 100); }
 
@@ -298,9 +280,7 @@ namespace Tests
             var a = Summon();
             var b = Summon("capoo_002");
             // No coupon to draw with, once the scene has read the user's info.
-            var okk = EngineLoop.RunUntil(() => info.appUserInfo != before, 0.02f, 10000);
-            System.IO.File.WriteAllText("/tmp/mst/net.txt", $"{okk} sends {UnityEngine.Networking.UnityWebRequest.sends} got {UnityEngine.Networking.UnityWebRequest.got} sent {UnityEngine.Networking.UnityWebRequest.sent} {UnityEngine.Networking.UnityWebRequest.lastSent}");
-            Assert.True(okk);
+            Assert.True(EngineLoop.RunUntil(() => info.appUserInfo != before, 0.02f, 10000));
             info.appUserInfo.gacha_count = 0;
             DragBy(b, 400, 0);
             Mouse(b.cameraController, "MouseMove", Left, 100 - 400, 100);

@@ -51,6 +51,24 @@ namespace Tests
             LocalDataRecord.SetTutorialDoneInfo(true);
         }
 
+        /// <summary>Raises a mouse event of a window's form, as the desktop would.</summary>
+        public static void Mouse(DesktopMascotMaker.CharacterCameraController window, string name, System.Windows.Forms.MouseButtons button, int x = 100, int y = 100)
+        {
+            const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var form = typeof(DesktopMascotMaker.CharacterCameraController).GetField("form", any).GetValue(window);
+            typeof(System.Windows.Forms.Control).GetMethod("On" + name, any, null, new[] { typeof(System.Windows.Forms.MouseEventArgs) }, null)
+                .Invoke(form, new object[] { new System.Windows.Forms.MouseEventArgs(button, 1, x, y, 0) });
+        }
+
+        /// <summary>Summons a character in the main scene and runs until it stands in its window.</summary>
+        public static CapooController Summon(string id = "capoo_001")
+        {
+            GenerateCapooController.Instance.OnGenerateCapoo(id);
+            var c = System.Linq.Enumerable.Last(GenerateCapooController.Instance.capooParent.GetComponentsInChildren<CapooController>());
+            Assert.True(EngineLoop.RunUntil(() => c.cameraController.IsRender() && c.status == CapooStatus.idle, 0.02f, 5000));
+            return c;
+        }
+
         class Runner : MonoBehaviour { }
 
         /// <summary>Runs a coroutine on the frame loop until it ends; false when it did not end in time.</summary>

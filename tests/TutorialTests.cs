@@ -56,26 +56,18 @@ namespace Tests
             if (waits) Assert.Equal(CommonUtility.GetDisplayText("TutorialHint" + phase), S.hintController.mainText.text);
         }
 
-        /// <summary>Raises a mouse event of the window's form, as the desktop would.</summary>
-        static void Mouse(CharacterCameraController window, string name, int x, int y)
-        {
-            var form = typeof(CharacterCameraController).GetField("form", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
-            typeof(Forms.Control).GetMethod("On" + name, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Forms.MouseEventArgs) }, null)
-                .Invoke(form, new object[] { new Forms.MouseEventArgs(Forms.MouseButtons.Left, 1, x, y, 0) });
-        }
-
         /// <summary>Drags a's window off b, back onto it, and lets go.</summary>
         static void DragInto(CapooControllerTutorial a, CapooControllerTutorial b)
         {
             var w = a.cameraController;
-            Mouse(w, "MouseDown", 50, 50);
+            TestHost.Mouse(w, "MouseDown", Forms.MouseButtons.Left, 50, 50);
             EngineLoop.RunFor(0.1f);
-            Mouse(w, "MouseMove", 350, 50);
+            TestHost.Mouse(w, "MouseMove", Forms.MouseButtons.Left, 350, 50);
             EngineLoop.RunFor(0.1f);
             Assert.Equal(CapooStatus.drag, a.status);
-            Mouse(w, "MouseMove", 50 + b.cameraController.Left - w.Left, 50 + b.cameraController.Top - w.Top);
+            TestHost.Mouse(w, "MouseMove", Forms.MouseButtons.Left, 50 + b.cameraController.Left - w.Left, 50 + b.cameraController.Top - w.Top);
             EngineLoop.RunFor(0.1f);
-            Mouse(w, "MouseUp", 50, 50);
+            TestHost.Mouse(w, "MouseUp", Forms.MouseButtons.Left, 50, 50);
             EngineLoop.RunFor(0.1f);
         }
 

@@ -28,14 +28,6 @@ public class AchievementRecord : MonoBehaviour
         checkedCounts = new Dictionary<string, BigInteger>(localAchievement.achievements);
     }
 
-    void Start()
-    {
-        achievementIcon.cameraController.Hide();
-        achievementIcon.openAchievementHintButton.gameObject.SetActive(false);
-        achievementHint.cameraController.Hide();
-        achievementHint.background.SetActive(false);
-    }
-
     public void CheckAchievement(string type)
     {
         if (!localAchievement.achievements.TryGetValue(type, out var count))

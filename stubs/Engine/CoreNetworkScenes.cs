@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine.Networking
 {
@@ -75,20 +75,18 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            Task.Run(() => Send()).ContinueWith(t => { System.Threading.Interlocked.Increment(ref sent); finished = true; EngineLoop.Post(op.Finish); }, TaskScheduler.Default);
+            // A thread of its own: a blocking send on the thread pool can starve the pool of the threads its own I/O needs.
+            new Thread(() => { Send(); finished = true; EngineLoop.Post(op.Finish); }) { IsBackground = true }.Start();
             return op;
         }
 
-        public static int sends, sent, got; public static string lastSent = "";
         void Send()
         {
-            System.Threading.Interlocked.Increment(ref sends);
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = method;
                 request.Proxy = null;
-                request.KeepAlive = false;
                 if (timeout > 0) request.Timeout = request.ReadWriteTimeout = timeout * 1000;
                 foreach (var h in headers)
                 {
@@ -100,11 +98,9 @@ namespace UnityEngine.Networking
                     request.ContentLength = uploadHandler.bytes.Length;
                     using (var s = request.GetRequestStream()) s.Write(uploadHandler.bytes, 0, uploadHandler.bytes.Length);
                 }
-                lastSent += "[req " + url + "]";
                 HttpWebResponse response;
                 try { response = (HttpWebResponse)request.GetResponse(); }
                 catch (WebException e) when (e.Response is HttpWebResponse r) { response = r; }
-                System.Threading.Interlocked.Increment(ref got);
                 using (response)
                 {
                     responseCode = (long)response.StatusCode;
@@ -118,7 +114,6 @@ namespace UnityEngine.Networking
             }
             catch (Exception e)
             {
-                lastSent += e.Message;
                 isNetworkError = true;
                 error = e is WebException we && we.Status == WebExceptionStatus.Timeout ? "Request timeout" : "Cannot connect to destination host";
             }

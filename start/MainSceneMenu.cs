@@ -1,0 +1,82 @@
+// MainScene's menu part: the entrance window, the menu window (the collection with its nodes and the character
+// preview prefab, the settings tab with the credits, the user manual and the confirm dialog), the receive window
+// and the error window. Each window has an input of its own and opens when the game shows it.
+using System.Reflection;
+using AK.UI;
+using DesktopMascotMaker;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    internal static class MainSceneMenu
+    {
+        public static void Add(Wiring w, GameObject canvas)
+        {
+            var system = w.Get<MainSystemController>(canvas);
+            var menu = system.mainMenuController;
+            var entrance = system.mainMenuEntranceController;
+            var receive = system.receiveHintController;
+            var error = system.errorHandleHintController;
+            var settings = menu.systemSettingController.view;
+            var shared = menu.UIInput;
+            menu.UIInput = Input(w, menu.cameraController);
+            entrance.UIInput = Input(w, entrance.cameraController);
+            receive.UIInput = Input(w, receive.thisCamera);
+            error.UIInput = Input(w, error.cameraController);
+            Object.DestroyImmediate(shared.gameObject);
+            entrance.loadingBlockController = w.Add<LoadingBlockController>(entrance.gameObject);
+
+            // The preview a collection node and the receive window build a character into.
+            var holder = new GameObject("MenuPrefabs");
+            holder.SetActive(false);
+            var preview = Scenes.Part<ResourceController>(holder, "CapooPreview");
+            preview.capooView = Scenes.Part<CapooView>(preview.gameObject, "CapooView");
+            Prefab(receive, preview.gameObject);
+            foreach (var node in menu.collectionController.view.collectionNodes)
+            {
+                Prefab(node, preview.gameObject);
+                Scenes.Hide(node.lockIcon.transform, node.summonedBackground.transform, node.recycleButton, node.bugcatName.transform, node.questionIconObject.transform);
+            }
+
+            // The collection's nodes build their previews while the enter effect hides the collection tab, so they lie beside
+            // it; the settings controller lives in its tab and sets itself up when the tab first shows.
+            menu.systemSettingController.transform.SetParent(menu.view.systemSettingTab.transform, false);
+            // The manual's view closes its own object: the one of the manual.
+            var manual = settings.userManualController;
+            Object.DestroyImmediate(manual.view.gameObject);
+            manual.view = manual.gameObject.AddComponent<UserManualView>();
+            w.Fill(manual.view);
+            manual.clientVersion = new ClientVersion { versionInfo = { clientVersion = Application.version } };
+            // A button's click reaches both its pointer events and its UI button (which greys it out or closes the dialog).
+            entrance.mainUIButton = Same(entrance.mainButton, entrance.mainUIButton);
+            settings.hintConfirmView.confirmUIButton = Same(settings.hintConfirmView.confirmButton, settings.hintConfirmView.confirmUIButton);
+            settings.hintConfirmView.cancelUIButton = Same(settings.hintConfirmView.cancelButton, settings.hintConfirmView.cancelUIButton);
+            var collection = menu.collectionController.view;
+            Scenes.Hide(menu.view.systemSettingTab.transform, settings.creditView.transform, settings.hintConfirmView, settings.userManualController,
+                menu.loadingBlockController, entrance.loadingBlockController, menu.view.couponNumberAnimPlayer, entrance.couponNumberAnimPlayer, collection.countBackwardsDisplayObject.transform, receive.confirmButton);
+        }
+
+        /// <summary>A window (hidden until the game shows it) with an input of its own.</summary>
+        static CapooInput Input(Wiring w, CharacterCameraController window)
+        {
+            window.enabled = false;
+            var input = w.Add<CapooInput>(window.gameObject, "UIInput");
+            Scenes.Input(input, window);
+            return input;
+        }
+
+        static Button Same(UIPointerEventHandler handler, Button button)
+        {
+            Object.DestroyImmediate(button.gameObject);
+            return handler.gameObject.AddComponent<Button>();
+        }
+
+        static void Prefab(Component owner, GameObject prefab)
+        {
+            var field = owner.GetType().GetField("capooPrefab", BindingFlags.Instance | BindingFlags.NonPublic);
+            Object.DestroyImmediate((GameObject)field.GetValue(owner));
+            field.SetValue(owner, prefab);
+        }
+    }
+}
