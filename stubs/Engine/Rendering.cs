@@ -22,7 +22,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) { values[nameID] = value; }
         public void SetFloat(int nameID, float value) { values[nameID] = value; }
         public Color GetColor(int nameID) { return values.TryGetValue(nameID, out var v) && v is Color c ? c : default(Color); }
-        public float GetFloat(int nameID) { return values.TryGetValue(nameID, out var v) && v is float f ? f : 0f; }
     }
 
     public class Renderer : Component
