@@ -33,13 +33,12 @@ namespace Tests
             TestHost.LoadTables();
             TestHost.LoggedIn();
             Forms.Cursor.Position = new Point(0, 0);
-            if (WebApiManager.Instance == null) TestHost.LoadScene("LoginScene");
             Load(account);
         }
 
         static void Load(string id, string type = null, long saved = 0)
         {
-            WebApiManager.Instance.login.loginInfo.id = id;
+            TestHost.Account(id);
             if (type != null)
             {
                 var counts = LocalDataRecord.ReturnDefaultAchievement().achievements;

@@ -30,8 +30,7 @@ namespace Tests
             // A new token: a new player with one coupon and the first character.
             TestHost.LoggedIn("menu-" + Guid.NewGuid().ToString("N"));
             Dispose();
-            if (WebApiManager.Instance == null) TestHost.LoadScene("LoginScene");
-            WebApiManager.Instance.login.loginInfo.id = "player";
+            TestHost.Account();
             Application.logMessageReceived += OnLog;
             Load();
         }

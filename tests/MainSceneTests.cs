@@ -24,9 +24,7 @@ namespace Tests
             TestHost.LoadTables();
             TestHost.LoggedIn();
             Forms.Cursor.Position = new Point(0, 0);
-            // The account a login leaves in memory; the managers are kept across scenes.
-            if (WebApiManager.Instance == null) TestHost.LoadScene("LoginScene");
-            WebApiManager.Instance.login.loginInfo.id = "player";
+            TestHost.Account();
             TestHost.LoadScene("MainScene");
             P.idleTimeMin = P.idleTimeMax = 100;
         }

@@ -373,7 +373,7 @@ namespace Tests
                 Assert.InRange(Time.time - start, 2.5f, 2.6f);
 
                 // Serial animator: frame by time, display size, last frame kept without PlayEnd, delay, Stop hides.
-                var sprites = Enumerable.Range(0, 4).Select(i => Sprite.Create(null, default(Rect), Vector2.zero)).ToArray();
+                var sprites = Enumerable.Range(0, 4).Select(i => new Sprite()).ToArray();
                 serial.Anims = new[] { new SerialSpriteAnimator.SpriteAnim { imgs = sprites, ClipDuration = 1, PlayEnd = false, DisplaySize = new Vector2(50, 60) } };
                 serial.Play();
                 EngineLoop.RunFor(0.6f, 0.1f);

@@ -51,6 +51,13 @@ namespace Tests
             LocalDataRecord.SetTutorialDoneInfo(true);
         }
 
+        /// <summary>The account a login leaves in memory (the managers are kept across scenes).</summary>
+        public static void Account(string id = "player")
+        {
+            if (WebApiManager.Instance == null) LoadScene("LoginScene");
+            WebApiManager.Instance.login.loginInfo.id = id;
+        }
+
         /// <summary>Raises a mouse event of a window's form, as the desktop would.</summary>
         public static void Mouse(DesktopMascotMaker.CharacterCameraController window, string name, System.Windows.Forms.MouseButtons button, int x = 100, int y = 100)
         {

@@ -17,12 +17,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -38,13 +32,6 @@ namespace UnityEngine
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -72,20 +59,16 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; internal set; }
         // Game time summed in double, so that waits stay exact however long the loop has run.
         internal static double clock;
-        public static float unscaledTime { get { return time; } }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup { get { return (float)(DateTime.UtcNow - EngineLoop.started).TotalSeconds; } }
     }
 
     public static class EngineLoop
     {
-        internal static readonly DateTime started = DateTime.UtcNow;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Object> destroyQueue = new List<Object>();
@@ -297,7 +280,6 @@ namespace UnityEngine
             if (w is Coroutine other) return other.done;
             if (w is AsyncOperation op) return op.isDone;
             if (w is WaitForSeconds) return Time.clock >= co.resumeTime - 1e-5 && Time.frameCount > co.waitFrame;
-            if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= co.resumeTime;
             return Time.frameCount > co.waitFrame;
         }
 
@@ -321,7 +303,6 @@ namespace UnityEngine
                 co.waitFrame = Time.frameCount;
                 if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
                 if (cur is WaitForSeconds ws) co.resumeTime = Time.clock + ws.seconds;
-                else if (cur is WaitForSecondsRealtime wr) co.resumeTime = Time.realtimeSinceStartup + wr.seconds;
                 return;
             }
         }

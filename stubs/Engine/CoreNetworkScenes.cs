@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] bytes = new byte[0];
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public byte[] data { get { return bytes; } }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
@@ -22,7 +21,6 @@ namespace UnityEngine.Networking
     public class UploadHandler
     {
         internal byte[] bytes;
-        public byte[] data { get { return bytes; } }
     }
 
     public sealed class UploadHandlerRaw : UploadHandler
@@ -38,7 +36,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         volatile bool finished;
         public string url;
@@ -62,12 +59,6 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return r;
-        }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
         public string GetRequestHeader(string name) { return headers.TryGetValue(name, out var v) ? v : null; }
@@ -129,7 +120,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void Abort() { }
         public void Dispose() { }
     }
 }
@@ -141,21 +131,18 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static Scene active;
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>The host registers the code that builds a scene (a stand-in for the scene files).</summary>
         public static void Register(string sceneName, Action build) { builders[sceneName] = build; }
 
         public static Scene GetActiveScene() { return active; }
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (!builders.TryGetValue(sceneName, out var build)) throw new ArgumentException("Scene '" + sceneName + "' couldn't be loaded.");
@@ -166,7 +153,6 @@ namespace UnityEngine.SceneManagement
                     foreach (var g in EngineLoop.AllObjects().Where(g => g.transform.parent == null && !g.keepOnLoad)) Object.DestroyImmediate(g);
                 active = new Scene { name = sceneName };
                 build();
-                sceneLoaded?.Invoke(active, mode);
                 op.Finish();
             });
             return op;

@@ -89,7 +89,6 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, false);
             go.selfActive = src.selfActive;
-            go.tag = src.tag;
             go.layer = src.layer;
             map[src] = go;
             foreach (var comp in src.components)
@@ -192,17 +191,12 @@ namespace UnityEngine
         internal bool selfActive = true;
         internal bool keepOnLoad;
         internal bool awoken;
-        public string tag = "Untagged";
         public int layer;
         public Transform transform { get; internal set; }
         public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool register)
         {
             this.name = name;
@@ -238,7 +232,6 @@ namespace UnityEngine
             foreach (var child in transform.children.ToList())
                 foreach (var g in child.gameObject.Walk()) yield return g;
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -264,7 +257,6 @@ namespace UnityEngine
         }
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -296,9 +288,6 @@ namespace UnityEngine
             }
             return EngineLoop.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return EngineLoop.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineLoop.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
     }
 
     public class Component : Object
@@ -306,7 +295,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public virtual Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         internal bool awoken, started;
         internal virtual void ResetLifecycle() { awoken = false; started = false; destroyed = false; }
 
@@ -317,7 +305,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public bool CompareTag(string t) { return gameObject.tag == t; }
         public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
@@ -340,7 +327,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.activeInHierarchy)
@@ -350,17 +336,9 @@ namespace UnityEngine
             }
             return EngineLoop.StartCoroutine(this, routine);
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
         public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutine(this, routine, null); }
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutine(this, null, routine); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
-        public void Invoke(string methodName, float time) { EngineLoop.Delay(time, () => { if (this) EngineLoop.Call(this, methodName, null); }); }
-        public void CancelInvoke() { EngineLoop.CancelDelays(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -23,16 +23,12 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
     }
-
-    public enum RuntimePlatform { WindowsPlayer = 2, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -42,9 +38,6 @@ namespace UnityEngine
         internal static void Raise(string text, LogType type) { logMessageReceived?.Invoke(text, "", type); }
 
         public static bool isPlaying { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-        public static int targetFrameRate = -1;
-        public static bool runInBackground = true;
         public static string version { get { return "1.0"; } }
         /// <summary>The folder of saved data: STANDIN_DATA_DIR, else a folder in the user's profile.</summary>
         public static string persistentDataPath
@@ -98,13 +91,8 @@ namespace UnityEngine
         }
         public static void SetString(string key, string value) { Set(key, value); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save()
         {
             if (cache == null) return;
@@ -208,7 +196,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { content = text; }
         public string text { get { return content; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
         public override string ToString() { return content; }
     }
 

@@ -51,24 +51,12 @@ namespace UnityEngine
             else if (wasActive && !isActive) foreach (var g in gameObject.Walk()) EngineLoop.Deactivate(g);
         }
         static float Div(float a, float b) { return b == 0 ? a : a / b; }
-        public void DetachChildren() { foreach (var c in children.ToList()) c.SetParent(null); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
         public Transform Find(string n)
         {
             var parts = n.Split(new[] { '/' }, 2);
             var child = children.FirstOrDefault(c => c.gameObject.name == parts[0]);
             return parts.Length == 1 || child == null ? child : child.Find(parts[1]);
         }
-        public int GetSiblingIndex() { return parentTransform != null ? parentTransform.children.IndexOf(this) : 0; }
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            var list = parentTransform.children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public Vector3 lossyScale
         {
@@ -84,11 +72,7 @@ namespace UnityEngine
             get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
             set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(p, lossyScale); }
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -97,11 +81,5 @@ namespace UnityEngine
             var v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public void Translate(Vector3 translation) { localPosition += translation; }
-        public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
-        public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's UI module: UnityEngine.UI (Graphic, Image, Text, Selectable, Button, ScrollRect,
-// GraphicRaycaster), the UI-side engine types (Rect, RectTransform, Canvas, CanvasGroup, Texture, Texture2D,
+// GraphicRaycaster), the UI-side engine types (Rect, RectTransform, Canvas, CanvasGroup,
 // Sprite) and UnityEngine.Events' UnityEvent. Nothing is drawn. Canvases are screen-space: a RectTransform is a
 // rect of sizeDelta * lossyScale centred on its position, in the same pixels as a pointer position.
 using System;
@@ -23,12 +23,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-        public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
 
         // A canvas lies on the screen wherever the object holding it is: positions count from the outermost canvas's parent.
         internal bool ContainsScreenPoint(Vector2 point)
@@ -51,27 +45,8 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
     }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
-    public sealed class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
-
-    public sealed class Sprite : Object
-    {
-        Sprite() { }
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : null };
-        }
-    }
+    /// <summary>Blank placeholder art.</summary>
+    public sealed class Sprite : Object { }
 }
 
 namespace UnityEngine.Events
