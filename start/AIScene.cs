@@ -37,9 +37,13 @@ namespace Start
                 { "idle_basicAnim", "idle_basic" }, { "idle_hotAnim", "idle_hot" },
                 { "idle_refreshingAnim", "idle_refreshing" },
             };
+            const System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
             foreach (var f in fields)
-                typeof(CharController).GetField(f.Key, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, f.Value);
+                typeof(CharController).GetField(f.Key, own).SetValue(controller, f.Value);
             w.Fill(controller);
+            // The hot and love dialogs show when the character's state calls for them.
+            foreach (var dialog in new[] { "hotDialogObj", "loveDialogObj" })
+                ((GameObject)typeof(CharController).GetField(dialog, own).GetValue(controller)).SetActive(false);
             foreach (var s in controller.GetComponentsInChildren<SkeletonAnimation>())
                 s.loop = true;
             w.Activate();

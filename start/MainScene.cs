@@ -42,8 +42,8 @@ namespace Start
         /// <summary>
         /// The character: controller, view (the parts load into it), move, action player (started by the
         /// controller once built), resource loader, body and collider, its window, and the UI window with the
-        /// feed and clean buttons (children 0 and 1 of its raycaster) and its input. Windows open when the
-        /// controller enables them.
+        /// feed and clean buttons (children 0 and 1 of its raycaster), its input, and what keeps it at the character's
+        /// window. Windows open when the controller enables them.
         /// </summary>
         static GameObject Character(Wiring w, GameObject holder)
         {
@@ -80,6 +80,11 @@ namespace Start
             var input = ui.gameObject.AddComponent<CapooInput>();
             input.mascotmaker = ui;
             input.raycaster = uiCanvas;
+            var follow = ui.gameObject.AddComponent<UIController>();
+            follow.selfCameraController = ui;
+            follow.raycaster = uiCanvas;
+            follow.input = input;
+            follow.targetCameraController = window;
 
             capoo.cameraController = window;
             capoo.characterRigidbody = body;

@@ -1,6 +1,7 @@
 // MainScene's menu part: the entrance window, the menu window (the collection with its nodes and the character
 // preview prefab, the settings tab with the credits, the user manual and the confirm dialog), the receive window
-// and the error window. Each window has an input of its own and opens when the game shows it.
+// and the error window. Each window has an input of its own, its buttons on its UI canvas, and opens when the game
+// shows it.
 using System.Reflection;
 using AK.UI;
 using DesktopMascotMaker;
@@ -19,12 +20,6 @@ namespace Start
             var receive = system.receiveHintController;
             var error = system.errorHandleHintController;
             var settings = menu.systemSettingController.view;
-            var shared = menu.UIInput;
-            menu.UIInput = Input(w, menu.cameraController);
-            entrance.UIInput = Input(w, entrance.cameraController);
-            receive.UIInput = Input(w, receive.thisCamera);
-            error.UIInput = Input(w, error.cameraController);
-            Object.DestroyImmediate(shared.gameObject);
             entrance.loadingBlockController = w.Add<LoadingBlockController>(entrance.gameObject);
 
             // The preview a collection node and the receive window build a character into.
@@ -40,7 +35,8 @@ namespace Start
             }
 
             // The collection's nodes build their previews while the enter effect hides the collection tab, so they lie beside
-            // it; the settings controller lives in its tab and sets itself up when the tab first shows.
+            // it on the view; the settings controller lives in its tab and sets itself up when the tab first shows.
+            menu.collectionController.transform.SetParent(menu.view.transform, false);
             menu.systemSettingController.transform.SetParent(menu.view.systemSettingTab.transform, false);
             // The manual's view closes its own object: the one of the manual.
             var manual = settings.userManualController;
@@ -55,15 +51,13 @@ namespace Start
             var collection = menu.collectionController.view;
             Scenes.Hide(menu.view.systemSettingTab.transform, settings.creditView.transform, settings.hintConfirmView, settings.userManualController,
                 menu.loadingBlockController, entrance.loadingBlockController, menu.view.couponNumberAnimPlayer, entrance.couponNumberAnimPlayer, collection.countBackwardsDisplayObject.transform, receive.confirmButton);
-        }
 
-        /// <summary>A window (hidden until the game shows it) with an input of its own.</summary>
-        static CapooInput Input(Wiring w, CharacterCameraController window)
-        {
-            window.enabled = false;
-            var input = w.Add<CapooInput>(window.gameObject, "UIInput");
-            Scenes.Input(input, window);
-            return input;
+            // Each window's buttons lie on its own canvas (the menu's on its view).
+            menu.cameraController.MascotFormSize = new MascotSize(480, 480);
+            menu.UIInput = Scenes.Window(menu.UIInput, menu.cameraController, menu.view.gameObject, menu.view.GetComponentsInChildren<UIPointerEventHandler>(true));
+            entrance.UIInput = Scenes.Window(entrance.UIInput, entrance.cameraController, null, entrance.mainButton);
+            receive.UIInput = Scenes.Window(receive.UIInput, receive.thisCamera, null, receive.confirmButton);
+            error.UIInput = Scenes.Window(error.UIInput, error.cameraController, error.hintSimpleView.gameObject, error.hintSimpleView.confirmButton);
         }
 
         static Button Same(UIPointerEventHandler handler, Button button)

@@ -16,6 +16,13 @@ namespace Start
         public static int Main(string[] args)
         {
             var scene = args.Length > 0 ? args[0] : Scenes.Boot;
+            // What lies behind the login opens only from the login.
+            var scenes = new[] { Scenes.Boot, "LoginScene", "AIScene" };
+            if (Array.IndexOf(scenes, scene) < 0)
+            {
+                Console.Error.WriteLine("The scene argument takes " + string.Join(", ", scenes) + ".");
+                return 2;
+            }
             TablesUrl = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("STANDIN_TABLES_URL") ?? TablesUrl;
             var quit = false;
             UnityEngine.Application.quitting += () => quit = true;

@@ -2,6 +2,8 @@
 // start hidden where the game shows them itself.
 using System;
 using System.IO;
+using AK.UI;
+using DesktopMascotMaker;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -60,11 +62,46 @@ namespace Start
             return go.AddComponent<T>();
         }
 
-        /// <summary>The input of a window forwards that window's mouse events.</summary>
-        internal static void Input(CapooInput input, DesktopMascotMaker.CharacterCameraController window)
+        /// <summary>A window hidden until the game shows it, with its UI canvas and an input of its own.</summary>
+        internal static CapooInput Window(CharacterCameraController window, GameObject ui)
         {
-            UnityEngine.Object.DestroyImmediate(input.mascotmaker.gameObject);
+            window.enabled = false;
+            ui.AddComponent<Canvas>();
+            var rect = (RectTransform)ui.transform;
+            rect.SetParent(window.transform, false);
+            rect.sizeDelta = new Vector2(window.MascotFormSize.x, window.MascotFormSize.y);
+            rect.localPosition = new Vector3(window.MascotFormSize.x / 2, window.MascotFormSize.y / 2, 0);
+            var input = window.gameObject.AddComponent<CapooInput>();
             input.mascotmaker = window;
+            input.raycaster = ui.AddComponent<GraphicRaycaster>();
+            return input;
+        }
+
+        /// <summary>
+        /// A window whose buttons lie in rows across its canvas from the top left, in place of the input the scene
+        /// gave it (a new UI canvas when ui is null).
+        /// </summary>
+        internal static CapooInput Window(CapooInput old, CharacterCameraController window, GameObject ui, params UIPointerEventHandler[] buttons)
+        {
+            if (old) UnityEngine.Object.DestroyImmediate(old.gameObject);
+            var input = Window(window, ui ?? Part<RectTransform>(window.gameObject, "UICanvas").gameObject);
+            var size = window.MascotFormSize;
+            int i = 0, columns = (int)size.x / 60;
+            foreach (var button in buttons)
+            {
+                Button(input.raycaster.gameObject, button, new Vector2(30 - size.x / 2 + 60 * (i % columns), 30 - size.y / 2 + 60 * (i / columns)), new Vector2(50, 50));
+                i++;
+            }
+            return input;
+        }
+
+        /// <summary>A button of a window's canvas: an image at a position from the canvas's middle.</summary>
+        internal static void Button(GameObject ui, UIPointerEventHandler button, Vector2 position, Vector2 size)
+        {
+            if (!button.transform.IsChildOf(ui.transform)) button.transform.SetParent(ui.transform, false);
+            ((RectTransform)button.transform).sizeDelta = size;
+            button.transform.localPosition = position;
+            button.gameObject.AddComponent<Image>();
         }
 
         internal static void Hide(params Component[] components) { foreach (var c in components) c.gameObject.SetActive(false); }

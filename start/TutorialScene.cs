@@ -2,6 +2,8 @@
 // settings tabs, its entrance, the receive window), the sounds, the characters' generator with one prefab per
 // character of the tutorial's collection, and those characters' previews as the build's Resources.
 using System.Linq;
+using AK.UI;
+using DesktopMascotMaker;
 using Spine.Unity;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -15,7 +17,6 @@ namespace Start
         public static void Build()
         {
             var w = new Wiring();
-            w.unshared.Add(typeof(CapooInput));
             var canvas = Scenes.Common(w);
             w.Get<SoundManager>(canvas).sounds = null;
             var system = w.Add<MainSystemControllerTutorial>(canvas);
@@ -30,16 +31,19 @@ namespace Start
             var menu = system.mainMenuController;
             var receive = system.receiveHintController;
             var settings = menu.systemSettingController.view;
-            Scenes.Input(menu.UIInput, menu.cameraController);
-            Scenes.Input(system.mainMenuEntranceController.UIInput, system.mainMenuEntranceController.cameraController);
-            Scenes.Input(receive.UIInput, receive.thisCamera);
-            Scenes.Input(system.hintController.UIInput, system.hintController.cameraController);
-            foreach (var window in new[] { menu.cameraController, receive.thisCamera, system.dialogController.cameraController, system.hintController.cameraController })
-                window.enabled = false;
-            // Each tab's controller lives in its tab; the done view holds its confirm button.
+            system.dialogController.cameraController.enabled = false;
+            // Each tab's controller lives in its tab; the done view holds its confirm button; the menu's buttons lie on its view.
             menu.collectionController.transform.SetParent(menu.view.collectionTab.transform, false);
             menu.systemSettingController.transform.SetParent(menu.view.systemSettingTab.transform, false);
             menu.tutorialDoneConfirmButton.transform.SetParent(menu.tutorialDoneView.transform, false);
+            foreach (var part in new[] { menu.tutorialCloseButton.transform, menu.tutorialDoneView.transform, menu.hintMessageView.transform })
+                part.SetParent(menu.view.transform, false);
+            menu.cameraController.MascotFormSize = new MascotSize(480, 480);
+            menu.UIInput = Scenes.Window(menu.UIInput, menu.cameraController, menu.view.gameObject, menu.view.GetComponentsInChildren<UIPointerEventHandler>(true));
+            var entrance = system.mainMenuEntranceController;
+            entrance.UIInput = Scenes.Window(entrance.UIInput, entrance.cameraController, null, entrance.mainButton);
+            receive.UIInput = Scenes.Window(receive.UIInput, receive.thisCamera, null, receive.confirmButton);
+            system.hintController.UIInput = Scenes.Window(system.hintController.UIInput, system.hintController.cameraController, null, system.hintController.confirmButton);
             settings.userManualController.clientVersion = new ClientVersion { versionInfo = { clientVersion = Application.version } };
             var hidden = new Component[] { system.dialogController.capooAvatar02, receive.confirmButton, menu.hintMessageView, settings.hintConfirmView, settings.userManualController }
                 .Select(c => c.gameObject).Concat(new[] { menu.view.collectionTab, menu.view.systemSettingTab, settings.creditView });
@@ -74,9 +78,10 @@ namespace Start
             view.hatObject = view.hatAnimation.gameObject;
             view.backObject = view.backAnimation.gameObject;
             w.Fill(capoo);
+            view.feedButton = Scenes.Part<RectTransform>(view.gameObject, "FeedButton").gameObject.AddComponent<UIPointerEventHandler>();
+            view.cleanPooButton = Scenes.Part<RectTransform>(view.gameObject, "CleanPooButton").gameObject.AddComponent<UIPointerEventHandler>();
             w.Fill(view);
-            capoo.UIcameraController.enabled = false;
-            Scenes.Input(capoo.UIInput, capoo.UIcameraController);
+            capoo.UIInput = Scenes.Window(capoo.UIInput, capoo.UIcameraController, null, view.feedButton, view.cleanPooButton);
             capoo.mouse.gameObject.SetActive(false);
             return go;
         }

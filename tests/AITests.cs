@@ -104,6 +104,7 @@ namespace Tests
         {
             Step();
             Assert.True(player.isRunning && move.moveOp.isMoving);
+            Assert.False(Get<GameObject>(cc, "hotDialogObj").activeSelf || Get<GameObject>(cc, "loveDialogObj").activeSelf);
             Assert.Equal(target.transform.position, move.agent.destination);
             for (int i = 0; i < 40 && move.moveOp.isMoving; i++) Step();
             Assert.InRange(Vector3.Distance(cc.transform.position, target.transform.position), 0f, 0.1f);

@@ -61,7 +61,7 @@ namespace Tests
         static bool On(GameObject go) { return go.activeSelf; }
         static bool On(Component c) { return c.gameObject.activeSelf; }
 
-        static void Click(UIPointerEventHandler button, Button mouse = Button.Left) { ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current) { button = mouse }, ExecuteEvents.pointerClickHandler); }
+        static void Click(UIPointerEventHandler button, Button mouse = Button.Left) { TestHost.Click(button, mouse == Button.Right ? System.Windows.Forms.MouseButtons.Right : System.Windows.Forms.MouseButtons.Left); }
 
         static ResourceController Model(int node) { return Nodes[node].GetComponentInChildren<ResourceController>(); }
         static ResourceController Preview(int node) { var p = Model(node); return p != null && p.capooView.body != null ? p : null; }
@@ -354,6 +354,8 @@ namespace Tests
             Click(confirm.confirmButton);
             Until(() => S != before);
             Assert.Equal((newScreen, layer, entrance), (Saved.extendedScreenSetting, Saved.displayLayerSetting, Saved.displayMenuEntranceLayerSetting));
+            Until(() => Entrance.cameraController.IsRender());
+            Assert.Equal((layer, entrance), (TestHost.Form(TestHost.Summon().cameraController).TopMost, TestHost.Form(Entrance.cameraController).TopMost));
         }
 
         [Fact]

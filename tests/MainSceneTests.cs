@@ -323,7 +323,13 @@ namespace Tests
             }
             Run(0.04f);
             Assert.True(button.gameObject.activeSelf && c.UIcameraController.IsRender());
+            c.transform.position += new Vector3(40, 0, 0);
+            Run(0.04f);
+            Assert.Equal(Point.Add(c.cameraController.Location, new Size(100, 100)), c.UIcameraController.Location);
+            var row = hungry ? "Feed" : "Clean_poo";
+            var done = AchievementRecord.Instance.localAchievement.achievements[row];
             Mouse(c.UIcameraController, "MouseClick", Left, 100, 40);
+            Assert.Equal(done + 1, AchievementRecord.Instance.localAchievement.achievements[row]);
             P.hungryProbability = P.pooProbability = 0;
             Assert.Equal(hungry ? CapooStatus.eat : CapooStatus.cleanPoo, c.status);
             Run(0.04f);

@@ -133,6 +133,17 @@ namespace Tests
         }
 
         [Fact]
+        public void StartOpensNoSceneBehindTheLogin()
+        {
+            var said = new System.IO.StringWriter();
+            var error = Console.Error;
+            Console.SetError(said);
+            try { Assert.NotEqual(0, Program.Main(new[] { "MainScene" })); }
+            finally { Console.SetError(error); }
+            Assert.Contains("BootScene, LoginScene, AIScene", said.ToString());
+        }
+
+        [Fact]
         public void Job2_FirstLanguageChoice()
         {
             PlayerPrefs.DeleteKey("LocalSystemSetting");

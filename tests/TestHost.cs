@@ -58,13 +58,27 @@ namespace Tests
             WebApiManager.Instance.login.loginInfo.id = id;
         }
 
+        const System.Reflection.BindingFlags Own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+        /// <summary>A window's form, once shown.</summary>
+        public static System.Windows.Forms.Form Form(DesktopMascotMaker.CharacterCameraController window)
+        {
+            return (System.Windows.Forms.Form)typeof(DesktopMascotMaker.CharacterCameraController).GetField("form", Own).GetValue(window);
+        }
+
         /// <summary>Raises a mouse event of a window's form, as the desktop would.</summary>
         public static void Mouse(DesktopMascotMaker.CharacterCameraController window, string name, System.Windows.Forms.MouseButtons button, int x = 100, int y = 100)
         {
-            const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            var form = typeof(DesktopMascotMaker.CharacterCameraController).GetField("form", any).GetValue(window);
-            typeof(System.Windows.Forms.Control).GetMethod("On" + name, any, null, new[] { typeof(System.Windows.Forms.MouseEventArgs) }, null)
-                .Invoke(form, new object[] { new System.Windows.Forms.MouseEventArgs(button, 1, x, y, 0) });
+            typeof(System.Windows.Forms.Control).GetMethod("On" + name, Own, null, new[] { typeof(System.Windows.Forms.MouseEventArgs) }, null)
+                .Invoke(Form(window), new object[] { new System.Windows.Forms.MouseEventArgs(button, 1, x, y, 0) });
+        }
+
+        /// <summary>Clicks a window's button where it lies on the window's form, as the desktop would.</summary>
+        public static void Click(AK.UI.UIPointerEventHandler button, System.Windows.Forms.MouseButtons mouse = System.Windows.Forms.MouseButtons.Left)
+        {
+            var window = button.GetComponentInParent<DesktopMascotMaker.CharacterCameraController>();
+            var at = button.transform.position - window.transform.position;
+            Mouse(window, "MouseClick", mouse, (int)at.x, (int)at.y);
         }
 
         /// <summary>Summons a character in the main scene and runs until it stands in its window.</summary>

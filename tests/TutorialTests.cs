@@ -39,7 +39,7 @@ namespace Tests
 
         static void Click(UIPointerEventHandler button, PointerEventData.InputButton mouse = PointerEventData.InputButton.Left)
         {
-            ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current) { button = mouse }, ExecuteEvents.pointerClickHandler);
+            TestHost.Click(button, mouse == PointerEventData.InputButton.Right ? Forms.MouseButtons.Right : Forms.MouseButtons.Left);
         }
 
         static CapooControllerTutorial[] Capoos()
@@ -125,6 +125,8 @@ namespace Tests
             Assert.False(Nodes[0].summonedBackground.activeSelf);
 
             AtPhase(9);
+            Click(S.hintController.confirmButton);
+            Assert.False(S.hintController.cameraController.IsRender());
             Click(Menu.view.systemSettingTabButton);
             Assert.True(Menu.view.systemSettingTab.activeSelf);
             AtPhase(12);

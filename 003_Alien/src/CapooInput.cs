@@ -16,13 +16,17 @@ public class CapooInput : MonoBehaviour
     public GraphicRaycaster raycaster;
     public bool DraggableUI; //是否允許任意拉動角色，且不影響UI功能。
 
+    private CharacterCameraController initializedMascotmaker;
+
     /// <summary>
-    /// Each call adds another set of handlers, so calling it twice delivers every event twice.
+    /// Adds the handlers once for a window; a later call for the same window only sets the raycaster.
     /// </summary>
     public void Init(CharacterCameraController mascotmaker, GraphicRaycaster raycaster)
     {
         this.mascotmaker = mascotmaker;
         this.raycaster = raycaster;
+        if (initializedMascotmaker == mascotmaker) return;
+        initializedMascotmaker = mascotmaker;
         mascotmaker.OnLeftMouseDown += LeftMouseDown;
         mascotmaker.OnLeftMouseUp += LeftMouseUp;
         mascotmaker.OnRightMouseDown += RightMouseDown;

@@ -25,6 +25,7 @@ namespace DesktopMascotMaker
     {
         [UnityEngine.SerializeField] MascotSize mascotFormSize = new MascotSize(200, 200);
         [UnityEngine.SerializeField] Point location;
+        [UnityEngine.SerializeField] bool topMost;
         Form form;
         Point dragStart;
         bool hasBorderLimit;
@@ -64,6 +65,18 @@ namespace DesktopMascotMaker
                 location = value;
                 if (form != null)
                     form.Location = value;
+            }
+        }
+
+        /// <summary>The window stays above the other windows.</summary>
+        public bool TopMost
+        {
+            get { return topMost; }
+            set
+            {
+                topMost = value;
+                if (form != null)
+                    form.TopMost = value;
             }
         }
 
@@ -131,7 +144,8 @@ namespace DesktopMascotMaker
                 StartPosition = FormStartPosition.Manual,
                 ShowInTaskbar = false,
                 ClientSize = new Size(MascotFormSize.Width, MascotFormSize.Height),
-                Location = location
+                Location = location,
+                TopMost = topMost
             };
             form.MouseDown += FormMouseDown;
             form.MouseMove += FormMouseMove;

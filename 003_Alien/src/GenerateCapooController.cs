@@ -23,7 +23,10 @@ public class GenerateCapooController : MonoBehaviour
     {
         var capoo = Instantiate(capooPrefab, capooParent);
         capoo.name = collectID;
-        capoo.GetComponent<CapooController>().capooInfo = CapooInfoHelper.GetByID(collectID);
+        var controller = capoo.GetComponent<CapooController>();
+        controller.capooInfo = CapooInfoHelper.GetByID(collectID);
+        // "Characters on top": the character's window and its UI window stay above other windows.
+        controller.cameraController.TopMost = controller.UIcameraController.TopMost = MainSystemController.Instance.localSystemSetting.displayLayerSetting;
     }
 
     /// <summary>The screen point (top-down y) where a character appears: the middle of the primary working area.</summary>

@@ -45,6 +45,7 @@ public class MainSystemController : MonoBehaviour
     {
         Instance = this;
         localSystemSetting = LocalDataRecord.RefreshLocalSystemSetting();
+        mainMenuEntranceController.cameraController.TopMost = localSystemSetting.displayMenuEntranceLayerSetting;
     }
 
     IEnumerator Start()
