@@ -105,6 +105,9 @@ namespace Start
             item.gameObject.SetActive(false);
             view.countryListAdapter.Parameters.ItemPrefab = (RectTransform)item.transform;
             view.countryListAdapter.Parameters.Content = (RectTransform)Child<RectTransform>(view.countryListAdapter.gameObject, "Content").transform;
+            // The scene's one hint (the login's and the key recovery's): a UI button on its confirm hides it.
+            var hint = login.view.hintSimpleView;
+            hint.confirmButton.gameObject.AddComponent<Button>().onClick.AddListener(() => hint.gameObject.SetActive(false));
             Hide(view, view.SendButton, view.WebsiteButtonLayout.transform, login.loadingBlockController, login.view.hintSimpleView, login.view.hintConfirmView, popup.sentKeyPopup, popup.sentKeyPopup.sendAgainButton);
             w.Activate();
         }

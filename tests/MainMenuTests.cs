@@ -125,7 +125,7 @@ namespace Tests
             Place(0);
             Place(0);
             Click(Collection.allClearButton);
-            Assert.False(Placed("capoo_001") || On(Nodes[0].summonedBackground));
+            Assert.False(Placed("capoo_001") || On(Nodes[0].summonedBackground) || Collection.allClearUIButton.interactable);
 
             Click(Nodes[1].mainButton, Button.Right);
             Click(Nodes[0].mainButton, Button.Right);

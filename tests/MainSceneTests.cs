@@ -74,6 +74,9 @@ namespace Tests
             Assert.Equal(CapooStatus.idle, c.status);
             Assert.Equal("idle_basic", c.capooView.body.AnimationName);
             Follows(c);
+            var to = c.transform.position + new Vector3(-300, 0, 0);
+            Assert.True(TestHost.Run(c.capooMove.MoveTo(new CapooMove.MoveInfo { to = to, speed = 2, target = c.transform })));
+            Assert.InRange(Vector3.Distance(to, c.transform.position), 0, c.capooMove.dis2dest);
         }
 
         [Theory]

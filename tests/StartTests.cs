@@ -188,6 +188,10 @@ namespace Tests
             Assert.Single(log, "LoginController OnLogin Logining.");
             Assert.Equal(Hint(key, code), v.hintSimpleView.messageText.text);
             Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
+            Click(v.hintSimpleView.confirmButton);
+            Assert.False(v.hintSimpleView.gameObject.activeSelf);
+            Click(v.loginConfirmButton);
+            Assert.True(Until(() => v.hintSimpleView.gameObject.activeSelf));
         }
 
         [Fact]
@@ -204,6 +208,9 @@ namespace Tests
             Assert.Equal("", v.phoneInputText.text);
             v.phoneInputText.text = "312345678";
             Assert.True(v.SendButton.gameObject.activeSelf);
+            v.accountInputText.text = "0800shop@example.com";
+            Assert.Equal("312345678", v.phoneInputText.text);
+            v.accountInputText.text = "tester@example.com";
 
             Click(v.transform.Find("CountryCodeButton"));
             Assert.True(v.selectCountryPopupView.activeSelf);
@@ -234,7 +241,7 @@ namespace Tests
             Assert.True(popup.loadingBlockController.gameObject.activeSelf);
             Assert.True(Until(() => sent.gameObject.activeSelf));
             Assert.False(popup.loadingBlockController.gameObject.activeSelf);
-            Assert.StartsWith("0S", sent.sendRemainingTime.text); // 60 s shows its seconds part
+            Assert.StartsWith("60S", sent.sendRemainingTime.text);
             EngineLoop.RunFor(1.05f, 0.1f);
             Assert.StartsWith("59S", sent.sendRemainingTime.text);
             EngineLoop.RunFor(29f, 0.1f);
@@ -247,9 +254,15 @@ namespace Tests
             Assert.True(popup.loadingBlockController.gameObject.activeSelf);
             Assert.True(Until(() => !popup.loadingBlockController.gameObject.activeSelf));
             Assert.False(popup.hintView.gameObject.activeSelf);
-            Assert.StartsWith("0S", sent.sendRemainingTime.text);
+            Assert.StartsWith("60S", sent.sendRemainingTime.text);
+            EngineLoop.RunFor(31f, 0.1f);
+            Assert.False(sent.sendAgainButton.gameObject.activeSelf);
             Click(sent.returnButton);
             Assert.False(sent.gameObject.activeSelf);
+            v.accountInputText.text = "player@example.com";
+            Click(v.SendButton);
+            Assert.True(Until(() => popup.hintView.gameObject.activeSelf));
+            Assert.True(v.WebsiteButton.gameObject.activeInHierarchy);
             Click(v.ReturnButton);
             Assert.False(v.gameObject.activeSelf);
         }
@@ -276,6 +289,8 @@ namespace Tests
             Assert.True(Until(() => popup.hintView.gameObject.activeSelf));
             Assert.Equal(Hint(key, code), popup.hintView.messageText.text);
             Assert.False(popup.sentKeyPopup.gameObject.activeSelf);
+            Click(popup.hintView.confirmButton);
+            Assert.False(popup.hintView.gameObject.activeSelf);
             Assert.Equal(code == "10034", v.WebsiteButton.gameObject.activeInHierarchy);
             if (code == "10034")
             {

@@ -29,20 +29,18 @@ public class CapooMove : MonoBehaviour
         // Compared against sqrMagnitude, so no square root is needed.
         float dis2destSqrt = dis2dest * dis2dest;
         Vector3 _dir;
-        float _movetime;
+        // The small addend keeps a zero speed from dividing by zero.
+        float _movetime = (info.to - info.target.position).magnitude / (info.speed + 0.0001f);   //计算所需要的移动时间
         while ((info.to - info.target.position).sqrMagnitude > dis2destSqrt)
         {
             yield return null;
             frameTotal += 1;
             _dir = info.to - info.target.position;
-            // The small addend keeps a zero speed from dividing by zero.
-            _movetime = _dir.magnitude / (info.speed + 0.0001f);   //计算所需要的移动时间
             info.target.position += (_dir).normalized * info.speed;
             OnUpdate?.Invoke(info);
             DistanceUpdate?.Invoke();
-            // _movetime is recomputed each frame from the remaining distance. With 100 units left
-            // at speed 10 it is 10, so with AutoBreakFrame 30 the loop stops once frameTotal
-            // passes 40.
+            // _movetime is the move's whole time from its start distance: 100 units at speed 10
+            // give 10, so with AutoBreakFrame 30 the loop stops once frameTotal passes 40.
             if (frameTotal > _movetime + AutoBreakFrame) break;
         }
         // This also runs after the frame-limit break.

@@ -39,9 +39,10 @@ public class CharacterCollectionController : MonoBehaviour
                 return;
 
             // Clears every placed character first, then resets each node's summoned marker so the
-            // page matches the empty desktop.
+            // page and the clear-all button match the empty desktop.
             GenerateCapooController.Instance.OnClearCapoo();
             ResetEachCharacterToUnSummoned();
+            SetAllClearUIButton();
         };
 
         view.SetButtonEffect();

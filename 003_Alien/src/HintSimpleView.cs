@@ -12,8 +12,8 @@ public class HintSimpleView : MonoBehaviour
     public ButtonEffectController confirmButtonEffectController;
 
     /// <summary>
-    /// Unlike the scroll dialog, confirming never hides this view; confirmAction must close it if
-    /// that is wanted.
+    /// Unlike the scroll dialog, confirming never hides this view; confirmAction (or a scene's UI
+    /// button on the confirm) must close it if that is wanted.
     /// </summary>
     public void Initial(string msg, UnityAction confirmAction = null)
     {

@@ -115,8 +115,8 @@ public class UIForgetKeyPopup : MonoBehaviour
     /// </summary>
     public void InputValueVerify(string value = null)
     {
-        // With code 886, changed text starting with '0' clears the phone field.
-        if (view.countryCodeText.text.Split('+')[1] == "886" && !string.IsNullOrEmpty(value) && value[0] == '0') { view.phoneInputText.text = ""; }
+        // With code 886, a phone starting with '0' clears the phone field.
+        if (view.countryCodeText.text.Split('+')[1] == "886" && view.GetPhoneInput().StartsWith("0")) { view.phoneInputText.text = ""; }
         // Send is visible only while both account and phone are non-empty.
         if (string.IsNullOrEmpty(view.GetAccountInput()) || string.IsNullOrEmpty(view.GetPhoneInput()))
         {
@@ -162,7 +162,7 @@ public class UIForgetKeyPopup : MonoBehaviour
         if (respondCode.Equals(WebApiManager.Instance.successCode))
         {
             // On success, the sent-key popup gets the resend action and starts its countdown.
-            view.WebsiteButton.gameObject.SetActive(false);
+            view.WebsiteButtonLayout.SetActive(false);
             sentKeyPopup.gameObject.SetActive(true);
             sentKeyPopup.Initial(action);
         }

@@ -51,7 +51,8 @@ public class UISentKeyPopup : MonoBehaviour
         }
         MessageText.text = CommonUtility.GetDisplayText("SMSSentHint");
         currRemainingTime = 60;
-        // Each call starts a new countdown coroutine on top of any still running.
+        // Each call restarts the countdown, so only one runs at a time.
+        StopAllCoroutines();
         StartCoroutine(DisplayRemainingTime());
     }
     IEnumerator DisplayRemainingTime()
@@ -68,14 +69,14 @@ public class UISentKeyPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns only the seconds component of the TimeSpan.
+    /// Returns the whole count of seconds of the TimeSpan.
     /// </summary>
     string RemainingTimeText(int time)
     {
         var result = "";
         var timeSpan = new TimeSpan(0, 0, time);
 
-        result += timeSpan.Seconds.ToString();
+        result += ((int)timeSpan.TotalSeconds).ToString();
         return result;
     }
 }
