@@ -21,9 +21,9 @@ namespace Start
             var hint = record.achievementHint;
             hint.cameraController.MascotFormSize = new MascotSize(400, 300);
             hint.UIInput = Scenes.Window(hint.cameraController, hint.background);
-            Scenes.Button(hint.background, hint.view.closeButton, new Vector2(170, -120), new Vector2(40, 40));
-            Scenes.Button(hint.background, hint.view.copyLinkButton, new Vector2(-100, 100), new Vector2(160, 60));
-            Scenes.Button(hint.background, hint.view.achievementDirectButton, new Vector2(100, 100), new Vector2(160, 60));
+            Scenes.Button(hint.background, hint.view.closeButton, new Vector2(170, 120), new Vector2(40, 40));
+            Scenes.Button(hint.background, hint.view.copyLinkButton, new Vector2(-100, -100), new Vector2(160, 60));
+            Scenes.Button(hint.background, hint.view.achievementDirectButton, new Vector2(100, -100), new Vector2(160, 60));
             Scenes.Hide(icon.openAchievementHintButton.transform, hint.background.transform);
 
             if (UnityEngine.Object.FindObjectOfType<AnalyticsController>() == null)

@@ -44,10 +44,8 @@ namespace Start
             manual.view = manual.gameObject.AddComponent<UserManualView>();
             w.Fill(manual.view);
             manual.clientVersion = new ClientVersion { versionInfo = { clientVersion = Application.version } };
-            // A button's click reaches both its pointer events and its UI button (which greys it out or closes the dialog).
+            // A button's click reaches both its pointer events and its UI button (which greys it out).
             entrance.mainUIButton = Same(entrance.mainButton, entrance.mainUIButton);
-            settings.hintConfirmView.confirmUIButton = Same(settings.hintConfirmView.confirmButton, settings.hintConfirmView.confirmUIButton);
-            settings.hintConfirmView.cancelUIButton = Same(settings.hintConfirmView.cancelButton, settings.hintConfirmView.cancelUIButton);
             var collection = menu.collectionController.view;
             Scenes.Hide(menu.view.systemSettingTab.transform, settings.creditView.transform, settings.hintConfirmView, settings.userManualController,
                 menu.loadingBlockController, entrance.loadingBlockController, menu.view.couponNumberAnimPlayer, entrance.couponNumberAnimPlayer, collection.countBackwardsDisplayObject.transform, receive.confirmButton);

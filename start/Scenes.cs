@@ -89,7 +89,7 @@ namespace Start
             int i = 0, columns = (int)size.x / 60;
             foreach (var button in buttons)
             {
-                Button(input.raycaster.gameObject, button, new Vector2(30 - size.x / 2 + 60 * (i % columns), 30 - size.y / 2 + 60 * (i / columns)), new Vector2(50, 50));
+                Button(input.raycaster.gameObject, button, new Vector2(30 - size.x / 2 + 60 * (i % columns), size.y / 2 - 30 - 60 * (i / columns)), new Vector2(50, 50));
                 i++;
             }
             return input;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Numerics;
 using System.Reflection;
 using System.Text;
-using DesktopMascotMaker;
 using GameAnalyticsSDK;
 using Newtonsoft.Json.Linq;
 using NORNERIO.Table;
@@ -51,13 +50,6 @@ namespace Tests
 
         static long Count(string type) { return (long)Record.localAchievement.achievements[type]; }
         static void Run(float seconds) { EngineLoop.RunFor(seconds, 0.02f); }
-
-        /// <summary>A click of the window's form at the middle of a UI element on it.</summary>
-        static void Click(CharacterCameraController window, Component ui, Forms.MouseButtons button = Forms.MouseButtons.Left)
-        {
-            var p = ui.transform.position - window.transform.position;
-            TestHost.Mouse(window, "MouseClick", button, (int)p.x, (int)p.y);
-        }
 
         static PointerEventData LeftClick { get { return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }; } }
 
@@ -209,9 +201,9 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => icon.openAchievementHintButton.gameObject.activeSelf, 0.02f, 3000));
             Assert.False(icon.startAnim.gameObject.activeSelf);
             Assert.True(icon.standAnim.renderer.enabled);
-            Click(icon.cameraController, icon.openAchievementHintButton, Forms.MouseButtons.Right);
+            TestHost.Click(icon.openAchievementHintButton, Forms.MouseButtons.Right);
             Assert.True(icon.cameraController.IsRender());
-            Click(icon.cameraController, icon.openAchievementHintButton);
+            TestHost.Click(icon.openAchievementHintButton);
             Assert.False(icon.cameraController.IsRender() || MainSystemController.Instance.mainMenuController.cameraController.IsRender());
             Assert.True(hint.cameraController.IsRender());
             Assert.Equal("start", hint.emblemAnimation.AnimationName);
@@ -221,7 +213,7 @@ namespace Tests
             Assert.Equal(ConstStringHelper.GetByID("NewAchievementCongratulations").zh_tw, hint.view.messageText.text);
             Assert.Equal(ConstStringHelper.GetByID("AchievementCopyURL").zh_tw, hint.view.copyLinkText.text);
 
-            Click(hint.cameraController, hint.view.copyLinkButton);
+            TestHost.Click(hint.view.copyLinkButton);
             var link = GUIUtility.systemCopyBuffer;
             Assert.StartsWith(Url + "?lang=tw&jwt=", link);
             var part = link.Split('.').Reverse().ElementAt(1).Replace('-', '+').Replace('_', '/');
@@ -231,14 +223,14 @@ namespace Tests
             var opened = new List<string>();
             Application.LogCallback log = (m, s, t) => opened.Add(m);
             Application.logMessageReceived += log;
-            Click(hint.cameraController, hint.view.achievementDirectButton);
+            TestHost.Click(hint.view.achievementDirectButton);
             var menu = MainSystemController.Instance.mainMenuController;
             ExecuteEvents.Execute(menu.view.systemSettingTabButton.gameObject, LeftClick, ExecuteEvents.pointerClickHandler);
             Run(0.04f);
             ExecuteEvents.Execute(menu.systemSettingController.view.achievementWebsiteButton.gameObject, LeftClick, ExecuteEvents.pointerClickHandler);
             Application.logMessageReceived -= log;
             Assert.Equal(new[] { "OpenURL: " + link, "OpenURL: " + link }, opened.Where(m => m.StartsWith("OpenURL")));
-            Click(hint.cameraController, hint.view.closeButton);
+            TestHost.Click(hint.view.closeButton);
             Assert.False(hint.cameraController.IsRender() || hint.background.activeSelf);
         }
 

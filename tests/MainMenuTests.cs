@@ -92,15 +92,24 @@ namespace Tests
         [Fact]
         public void Job1_EntranceRightClickOpensTheCollectionTabAndCloseReturns()
         {
+            // The button's label passes the click on to the button; a click leaves no button held.
+            var label = new GameObject("label").AddComponent<UnityEngine.UI.Image>();
+            label.transform.SetParent(Entrance.mainButton.transform, false);
+            ((RectTransform)label.transform).sizeDelta = new Vector2(50, 50);
             var loading = Entrance.loadingBlockController;
             Click(Entrance.mainButton);
-            Assert.False(On(loading));
+            Assert.False(On(loading) || Entrance.UIInput.IsLeftMouseDown);
             Click(Entrance.mainButton, Button.Right);
             Assert.True(On(loading));
             Until(() => Menu.cameraController.IsRender());
             Assert.False(On(loading) || Entrance.cameraController.IsRender());
             Run(0.6f);
             Assert.True(On(Menu.view.collectionTab) && !On(Menu.view.systemSettingTab) && Model(0));
+            // A press on a button stops the window's drag; a release anywhere ends the press and lets it drag again.
+            TestHost.Click(Menu.view.closeMenuButton, System.Windows.Forms.MouseButtons.Left, "MouseDown");
+            Assert.True(Menu.UIInput.IsLeftMouseDown && !Menu.cameraController.DragMove);
+            TestHost.Mouse(Menu.cameraController, "MouseUp", System.Windows.Forms.MouseButtons.Left, -10, -10);
+            Assert.False(Menu.UIInput.IsLeftMouseDown || !Menu.cameraController.DragMove);
             Click(Menu.view.closeMenuButton);
             Assert.Equal((false, true), (Menu.cameraController.IsRender(), Entrance.cameraController.IsRender()));
             Run(0.02f);

@@ -77,6 +77,12 @@ namespace Tests
             var to = c.transform.position + new Vector3(-300, 0, 0);
             Assert.True(TestHost.Run(c.capooMove.MoveTo(new CapooMove.MoveInfo { to = to, speed = 2, target = c.transform })));
             Assert.InRange(Vector3.Distance(to, c.transform.position), 0, c.capooMove.dis2dest);
+
+            // The table's collider scale reads the same whatever the machine's number format.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Equal(120.0, Summon("capoo_003").characterCollider.size.x, 3); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         [Theory]
@@ -167,6 +173,12 @@ namespace Tests
             else
                 Assert.Equal(bottom, c.transform.position.y);
             Follows(c);
+            // A quick press and release afterwards drops it with none of the throw's speed.
+            Mouse(w, "MouseDown", Left, 100, 100);
+            EngineLoop.Step(0.02f);
+            Mouse(w, "MouseUp", Left, 100, 100);
+            EngineLoop.Step(0.02f);
+            Assert.Equal((CapooStatus.fall, 0f), (c.status, c.characterRigidbody.velocity.x));
         }
 
         [Fact]
@@ -331,7 +343,7 @@ namespace Tests
             Assert.Equal(Point.Add(c.cameraController.Location, new Size(100, 100)), c.UIcameraController.Location);
             var row = hungry ? "Feed" : "Clean_poo";
             var done = AchievementRecord.Instance.localAchievement.achievements[row];
-            Mouse(c.UIcameraController, "MouseClick", Left, 100, 40);
+            Click(button);
             Assert.Equal(done + 1, AchievementRecord.Instance.localAchievement.achievements[row]);
             P.hungryProbability = P.pooProbability = 0;
             Assert.Equal(hungry ? CapooStatus.eat : CapooStatus.cleanPoo, c.status);

@@ -317,6 +317,8 @@ namespace Tests
             var root = w.Root("Dialogs");
             var simple = w.Add<HintSimpleView>(root);
             var confirm = w.Add<HintConfirmView>(root);
+            var uiOnly = w.Add<HintConfirmView>(root);
+            uiOnly.confirmButton = uiOnly.cancelButton = null;
             var scroll = w.Add<HintScrollView>(root);
             var message = w.Add<HintMessageView>(root);
             var block = w.Add<LoadingBlockController>(root);
@@ -342,16 +344,19 @@ namespace Tests
                 Send(simple.confirmButton, ExecuteEvents.pointerUpHandler);
                 Assert.Equal(Vector3.one, scale.localScale);
 
-                // Confirm hint: both run their actions and leave it open; no cancel action, no cancel; the UI cancel hides.
+                // Confirm hint: both run their actions and leave it open; with no cancel action, cancel hides it.
                 confirm.Initial("sure?", () => calls.Add("confirm"), () => calls.Add("cancel"));
                 Click(confirm.confirmButton);
                 Click(confirm.cancelButton);
                 Assert.True(confirm.gameObject.activeSelf);
                 confirm.Initial("sure?", () => calls.Add("confirm2"));
                 Click(confirm.cancelButton);
-                Assert.True(confirm.gameObject.activeSelf);
-                confirm.cancelUIButton.onClick.Invoke();
                 Assert.False(confirm.gameObject.activeSelf);
+                // Wired with the UI buttons only: the confirm runs its action, the cancel hides.
+                uiOnly.Initial("sure?", () => calls.Add("ui"), delegate { });
+                uiOnly.confirmUIButton.onClick.Invoke();
+                uiOnly.cancelUIButton.onClick.Invoke();
+                Assert.False(uiOnly.gameObject.activeSelf);
 
                 // Scroll hint: shows itself at the top; confirm runs the action, then hides.
                 scroll.gameObject.SetActive(false);
@@ -368,7 +373,7 @@ namespace Tests
                 Assert.Equal("note", message.messageText.text);
                 Click(message.closeButton);
                 Assert.False(message.gameObject.activeSelf);
-                Assert.Equal(new[] { "simple", "confirm", "cancel", "scroll" }, calls);
+                Assert.Equal(new[] { "simple", "confirm", "cancel", "ui", "scroll" }, calls);
 
                 // Loading block: shown, loops its frames from the first.
                 var frames = block.loadingAnimPlayer.imgs;
@@ -415,6 +420,12 @@ namespace Tests
                 Assert.Same(sprites[0], serial.renderer.sprite);
                 serial.Stop();
                 Assert.False(serial.renderer.enabled);
+                // A second Play replaces the first, so Pause halts both.
+                serial.Play();
+                serial.Play();
+                serial.Pause();
+                EngineLoop.RunFor(0.6f, 0.1f);
+                Assert.Same(sprites[0], serial.renderer.sprite);
 
                 // Fading screen: each logo in, hold, out, gap (2.3 s each).
                 var done = false;

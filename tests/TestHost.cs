@@ -73,12 +73,12 @@ namespace Tests
                 .Invoke(Form(window), new object[] { new System.Windows.Forms.MouseEventArgs(button, 1, x, y, 0) });
         }
 
-        /// <summary>Clicks a window's button where it lies on the window's form, as the desktop would.</summary>
-        public static void Click(AK.UI.UIPointerEventHandler button, System.Windows.Forms.MouseButtons mouse = System.Windows.Forms.MouseButtons.Left)
+        /// <summary>Clicks a window's button where it lies on the window's form (y from its top), as the desktop would.</summary>
+        public static void Click(Component button, System.Windows.Forms.MouseButtons mouse = System.Windows.Forms.MouseButtons.Left, string name = "MouseClick")
         {
             var window = button.GetComponentInParent<DesktopMascotMaker.CharacterCameraController>();
             var at = button.transform.position - window.transform.position;
-            Mouse(window, "MouseClick", mouse, (int)at.x, (int)at.y);
+            Mouse(window, name, mouse, (int)at.x, window.MascotFormSize.Height - (int)at.y);
         }
 
         /// <summary>Summons a character in the main scene and runs until it stands in its window.</summary>

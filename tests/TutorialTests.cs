@@ -166,6 +166,29 @@ namespace Tests
             Assert.Equal(2, S.tutorialPhase);
         }
 
+        /// <summary>After a throw, a quick press and release drops a character with none of the throw's speed.</summary>
+        [Fact]
+        public void QuickPressAfterAThrowDropsWithNoSpeed()
+        {
+            AtPhase(1, false);
+            PlaceTwo();
+            var c = Capoos()[0];
+            var w = c.cameraController;
+            TestHost.Mouse(w, "MouseDown", Forms.MouseButtons.Left, 50, 50);
+            EngineLoop.RunFor(0.1f);
+            TestHost.Mouse(w, "MouseMove", Forms.MouseButtons.Left, 0, 0);
+            EngineLoop.RunFor(0.04f, 0.02f);
+            TestHost.Mouse(w, "MouseUp", Forms.MouseButtons.Left, 0, 0);
+            EngineLoop.Step(0.02f);
+            Assert.NotEqual(0f, c.characterRigidbody.velocity.x);
+            Assert.True(EngineLoop.RunUntil(() => c.status == CapooStatus.idle, 0.02f, 5000));
+            TestHost.Mouse(w, "MouseDown", Forms.MouseButtons.Left, 50, 50);
+            EngineLoop.Step(0.02f);
+            TestHost.Mouse(w, "MouseUp", Forms.MouseButtons.Left, 50, 50);
+            EngineLoop.Step(0.02f);
+            Assert.Equal((CapooStatus.fall, 0f), (c.status, c.characterRigidbody.velocity.x));
+        }
+
         /// <summary>From phase 4 with two characters placed, each click (or drag) in a phase that does not wait for it does nothing.</summary>
         [Theory]
         [InlineData("summon", 0)]

@@ -221,9 +221,8 @@ namespace Tests
             var value = SaveSystem.LoadBinary<List<NewCapooRecord>>(path);
             Assert.Equal(("a", "capoo_002"), (value[0].account, value[0].newCapoos.Single()));
 
-            // A save that cannot be written is dropped without an exception.
-            SaveSystem.SaveBinary(value, Path.Combine(path, "x.bin"));
-            Assert.False(File.Exists(Path.Combine(path, "x.bin")));
+            // A save that cannot be written throws, so the caller knows it failed.
+            Assert.ThrowsAny<Exception>(() => SaveSystem.SaveBinary(value, Path.Combine(path, "x.bin")));
         }
 
         [Fact]

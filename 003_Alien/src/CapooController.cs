@@ -12,6 +12,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
+using Screen = System.Windows.Forms.Screen;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 
@@ -833,7 +834,7 @@ public class CapooController : MonoBehaviour
         {
             if (target.status == CapooStatus.swoop)
             {
-                EndFall();
+                target.EndFall();
             }
             target.status = CapooStatus.dizzy;
             capooMove.EndRecord?.Invoke();
@@ -843,6 +844,8 @@ public class CapooController : MonoBehaviour
 
     void UnStack(CapooController capooCtrl)
     {
+        if (IsStackUp)
+            OnStackUpEnd();
         if (IsStacked)
             OnStackedEnd();
         if (capooCtrl.IsStacked)
@@ -939,6 +942,7 @@ public class CapooController : MonoBehaviour
             {
                 SetAchievement(AchievementType.FlyDistance.ToString(), flyDistance);
                 SetAchievement(AchievementType.Stack.ToString(), 1);
+                HasPlayedFallSound = false;
                 StartCoroutine(stackIdle(30, capooCtrl));
             }
             else
@@ -1091,6 +1095,7 @@ public class CapooController : MonoBehaviour
         public void Reset()
         {
             tempPos.Clear();
+            Velocity = Vector2.zero;
         }
 
         public void Record(Vector2 pos)
@@ -1104,8 +1109,7 @@ public class CapooController : MonoBehaviour
 
         public void UpdateVelocity()
         {
-            // Until two positions are recorded after a reset, Velocity keeps its previous value,
-            // so a very short drag can throw with the last drag's velocity.
+            // Until two positions are recorded after a reset, Velocity stays zero, as Reset left it.
             if (tempPos.Count < totalCount)
                 return;
             var data = tempPos.ToArray();

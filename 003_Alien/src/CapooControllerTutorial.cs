@@ -403,6 +403,7 @@ public class CapooControllerTutorial : MonoBehaviour
         public void Reset()
         {
             tempPos.Clear();
+            Velocity = UnityEngine.Vector2.zero;
         }
 
         public void Record(UnityEngine.Vector2 pos)

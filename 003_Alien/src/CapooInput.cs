@@ -78,13 +78,12 @@ public class CapooInput : MonoBehaviour
     private bool GetHitUI(MouseEventArgs e, out GameObject go, out PointerEventData data)
     {
         PointerEventData eventData = new PointerEventData(EventSystem.current);
-        // The window's mouse coordinates are used unchanged as the screen position for the
-        // raycast.
-        eventData.position = new Vector2(e.Location.X, e.Location.Y);
+        // The window's mouse y counts from its top; the screen position counts from its bottom.
+        eventData.position = new Vector2(e.Location.X, mascotmaker.MascotFormSize.Height - e.Location.Y);
         List<RaycastResult> list = new List<RaycastResult>();
         raycaster.Raycast(eventData, list);
-        // Only the topmost hit is tested, so UI under a non-interactive graphic receives nothing.
-        if (list.Count > 0 && FindEventHandler(list[0], out go))
+        // The first hit with a handler takes the event, so a button's text or icon passes it on.
+        if (list.Count > 0 && FindEventHandler(list, out go))
         {
             data = eventData;
             return true;
@@ -104,13 +103,13 @@ public class CapooInput : MonoBehaviour
         {
             if (e.Button == MouseButtons.Left)
             {
-                IsLeftMouseDown = true;
+                IsLeftMouseDown = false;
                 data.button = PointerEventData.InputButton.Left;
                 ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
             }
             else if (e.Button == MouseButtons.Right)
             {
-                IsRightMouseDown = true;
+                IsRightMouseDown = false;
                 data.button = PointerEventData.InputButton.Right;
                 ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
             }
@@ -135,18 +134,17 @@ public class CapooInput : MonoBehaviour
     }
     public void LeftMouseUp(object sender, MouseEventArgs e)
     {
-        // Held state is cleared only when the release also lands on UI; releasing elsewhere leaves
-        // the flag set.
+        // Held state is cleared wherever the release lands.
+        IsLeftMouseDown = false;
         if (GetHitUI(e, out GameObject go, out PointerEventData data))
         {
-            IsLeftMouseDown = false;
             data.button = PointerEventData.InputButton.Left;
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 
         }
 
-        // DragMove is set back to true here only when DraggableUI is on.
-        if (DraggableUI)
+        // DragMove, turned off by a press on UI, is set back to true when DraggableUI is off.
+        if (!DraggableUI)
         {
             mascotmaker.DragMove = true;         
         }
@@ -162,9 +160,9 @@ public class CapooInput : MonoBehaviour
     }
     public void RightMouseUp(object sender, MouseEventArgs e)
     {
+        IsRightMouseDown = false;
         if (GetHitUI(e, out GameObject go, out PointerEventData data))
         {
-            IsRightMouseDown = false;
             data.button = PointerEventData.InputButton.Right;
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
         }
@@ -180,9 +178,9 @@ public class CapooInput : MonoBehaviour
     }
     public void MiddleMouseUp(object sender, MouseEventArgs e)
     {
+        IsMiddleMouseDown = false;
         if (GetHitUI(e, out GameObject go, out PointerEventData data))
         {
-            IsMiddleMouseDown = false;
             data.button = PointerEventData.InputButton.Middle;
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
         }

@@ -41,9 +41,13 @@ public class CapooMove : MonoBehaviour
             DistanceUpdate?.Invoke();
             // _movetime is the move's whole time from its start distance: 100 units at speed 10
             // give 10, so with AutoBreakFrame 30 the loop stops once frameTotal passes 40.
-            if (frameTotal > _movetime + AutoBreakFrame) break;
+            if (frameTotal > _movetime + AutoBreakFrame)
+            {
+                OnBreak?.Invoke(info);
+                break;
+            }
         }
-        // This also runs after the frame-limit break.
+        // This also runs after the frame-limit break, after OnBreak.
         OnComplete?.Invoke(info);
         EndRecord?.Invoke();
     }

@@ -40,13 +40,13 @@ internal class CapooRandomMove : BaseAction
             int walk = MainSystemController.Instance.gameParameters.walkProbability;
             int run = MainSystemController.Instance.gameParameters.runProbability;
             int wild = MainSystemController.Instance.gameParameters.wildProbability;
-            // Roll runs from 0 to one below the weight total. With weights 2, 3, 3, 2, rolls 0-2
-            // idle, 3-4 walk, 5-7 run, 8-9 wild.
+            // Roll runs from 0 to one below the weight total. With weights 2, 3, 3, 2, rolls 0-1
+            // idle, 2-4 walk, 5-7 run, 8-9 wild.
             int totalRandom = GetRandomInt(idle+walk+run+wild);
             Vector3 m = new Vector3();
             CapooMove.MoveInfo moveInfo = new CapooMove.MoveInfo();
             // Idle leaves the offset at zero, so the move below targets the current position.
-            if(totalRandom <= idle)
+            if(totalRandom < idle)
             {
                 
             }else if(totalRandom >= idle+walk+run && wild >= 0)

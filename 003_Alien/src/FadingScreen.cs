@@ -29,7 +29,7 @@ public class FadingScreen : MonoBehaviour
         {
             // Each panel takes about inDuration + 0.8 + outDuration + 0.5 seconds, e.g.
             // 0.5+0.8+0.5+0.5 = 2.3 s with the defaults.
-            yield return DoFade(c, inDuration, outDuration, true, true);
+            yield return DoFade(c, inDuration, outDuration, inWait, outWait);
         }
 
         callBack?.Invoke();

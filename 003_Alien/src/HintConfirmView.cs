@@ -26,13 +26,14 @@ public class HintConfirmView : MonoBehaviour
 
     private void Start()
     {
-            // Not null-checked like the lines below, so a missing cancelButton throws here;
-            // Initial later clears this handler with RemoveAllOnClickEvents.
+        // Initial later clears this handler with RemoveAllOnClickEvents.
+        if (cancelButton != null)
+        {
             cancelButton.OnClick += delegate (UnityEngine.EventSystems.PointerEventData eventData)
             {
                 this.gameObject.SetActive(false);
             };
-        
+        }
         if (cancelButton != null)
         {
             // Press and release scale only for the left button, so other buttons cannot leave the
@@ -78,10 +79,11 @@ public class HintConfirmView : MonoBehaviour
             cancelButton.RemoveAllOnClickEvents();
         }
         
-        // Press and release handlers are not cleared, so each call adds another pair of identical
-        // scale handlers.
+        // Press and release handlers are cleared too, so each call leaves one pair of scale handlers.
         if (confirmButton != null)
         {
+            confirmButton.RemoveAllOnPressEvents();
+            confirmButton.RemoveAllOnReleaseEvents();
             confirmButton.OnPress += delegate (UnityEngine.EventSystems.PointerEventData eventData) {
                 if (eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left) return;
                 confirmButtonEffectController.DoScale(new Vector3(1.1f,1.1f,1));
@@ -104,10 +106,15 @@ public class HintConfirmView : MonoBehaviour
                 confirmAction.Invoke();
             };
         }
+        if (confirmUIButton != null)
+        {
+            confirmUIButton.onClick.RemoveAllListeners();
+            confirmUIButton.onClick.AddListener(confirmAction);
+        }
 
-        // Without a cancelAction, the cancel button gets no click handler at all, because the
-        // close handler from Start was removed above.
-        if (cancelAction != null)
+        // Without a cancelAction, the cancel button closes the dialog, as Start set it to.
+        if (cancelAction == null) cancelAction = delegate { this.gameObject.SetActive(false); };
+        if (cancelButton != null)
         {
             cancelButton.OnClick += delegate (UnityEngine.EventSystems.PointerEventData eventData)
             {

@@ -25,14 +25,15 @@ public class HintScrollView : MonoBehaviour
         // 1 is the top, so long text always starts scrolled to the top.
         scrollRect.verticalNormalizedPosition = 1f;
         confirmButton.RemoveAllOnClickEvents();
+        confirmButton.RemoveAllOnPressEvents();
+        confirmButton.RemoveAllOnReleaseEvents();
 
         confirmButton.OnPress += delegate (UnityEngine.EventSystems.PointerEventData eventData) {
             if (eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left) return;
             confirmButtonEffectController.DoScale(new Vector3(1.1f,1.1f,1));
         };
 
-        // Press and release handlers are added on every call and never cleared, so they pile up
-        // over repeated calls.
+        // Press and release handlers are cleared above, so they do not pile up over repeated calls.
         confirmButton.OnRelease += delegate (UnityEngine.EventSystems.PointerEventData eventData)
         {
             if (eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left) return;

@@ -21,8 +21,9 @@ public class HintSimpleView : MonoBehaviour
 
         confirmButton.RemoveAllOnClickEvents();
 
-        // These scale handlers are not cleared by RemoveAllOnClickEvents and accumulate with every
-        // call.
+        // The scale handlers are cleared first, so each call leaves one pair.
+        confirmButton.RemoveAllOnPressEvents();
+        confirmButton.RemoveAllOnReleaseEvents();
         confirmButton.OnPress += delegate (UnityEngine.EventSystems.PointerEventData eventData) {
             if (eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left) return;
             confirmButtonEffectController.DoScale(new Vector3(1.1f,1.1f,1));

@@ -552,7 +552,7 @@ public class ResourceController : MonoBehaviour
         StartCoroutine(_LoadResource(Type.poo, _capooInfo));
         // The collider is scaled by collider_Adjust, e.g. size (1, 2) with "1.5" becomes (1.5, 3);
         // a value that fails to parse, or equals 1, leaves it unchanged.
-        if (float.TryParse(_capooInfo.collider_Adjust, out var n))
+        if (float.TryParse(_capooInfo.collider_Adjust, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n))
         {
             if (!n.Equals(1f)&&Collider!=null)
             {

@@ -32,7 +32,7 @@ public static class SaveSystem
         }
         catch (System.Exception)
         {
-
+            throw;
         }
     }
 

@@ -36,6 +36,10 @@ public class SerialSpriteAnimator : MonoBehaviour
     public void Play()
     {
         var anim = Anims[playIdx];
+        if (co != null)
+        {
+            StopCoroutine(co);
+        }
         co = StartCoroutine(Play(playIdx, anim.ClipDuration, anim.Loop, anim.Duration));
     }
 

@@ -159,7 +159,7 @@ public class UIForgetKeyPopup : MonoBehaviour
         // The loading block is hidden before either the success popup or the hint appears.
         loadingBlockController.DisplayLoadingBlock(false);
 
-        if (respondCode.Equals(WebApiManager.Instance.successCode))
+        if (respondCode == WebApiManager.Instance.successCode)
         {
             // On success, the sent-key popup gets the resend action and starts its countdown.
             view.WebsiteButtonLayout.SetActive(false);

@@ -20,5 +20,6 @@ namespace AK.UI
 
         public void RemoveAllOnClickEvents() { OnClick = null; }
         public void RemoveAllOnPressEvents() { OnPress = null; }
+        public void RemoveAllOnReleaseEvents() { OnRelease = null; }
     }
 }
