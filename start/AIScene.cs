@@ -1,4 +1,4 @@
-// The scene of 001_part: an AI character (CharController with Movement, NavMeshAgent and an ActionPlayer
+// The AI scene: the earlier AI character (CharController with Movement, NavMeshAgent and an ActionPlayer
 // running ChaseAction, RandomMoveAction and RandomWaitAction) and the target it chases.
 using System.Collections.Generic;
 using AK.AI;

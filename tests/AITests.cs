@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>Issue 4: the AI character of 001_part, its action player and actions, on the AIScene of the start.</summary>
+    /// <summary>Issue 4: the earlier AI character (CharController), its action player and actions, on the AIScene of the start.</summary>
     public class AITests : IDisposable
     {
         readonly List<GameObject> made = new List<GameObject>();
