@@ -1,6 +1,6 @@
 // Stands in for the game's table file host, its account server (a licence server) and its game server,
 // all in one HttpListener on loopback: http://127.0.0.1:{port}/ (port: 1st argument, env STANDIN_PORT, 5080).
-// Tables folder: 2nd argument, env STANDIN_TABLES, or 002_NORNERIOTable/tables found upward from here.
+// Tables folder: 2nd argument, env STANDIN_TABLES, or game/tables found upward from here.
 //
 // Contract (JSON bodies; "Bearer" = header Authorization: Bearer <token>, a token is any non-empty text):
 // Tables   GET /tables/<any>/<file>.json, GET /tables/<file>.json -> the file from the tables folder, else 404.
@@ -97,11 +97,11 @@ namespace StandIn
             foreach (var start in new[] { Environment.CurrentDirectory, AppDomain.CurrentDomain.BaseDirectory })
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    var path = Path.Combine(dir.FullName, "002_NORNERIOTable", "tables");
+                    var path = Path.Combine(dir.FullName, "game", "tables");
                     if (Directory.Exists(path))
                         return path;
                 }
-            throw new DirectoryNotFoundException("002_NORNERIOTable/tables not found");
+            throw new DirectoryNotFoundException("game/tables not found");
         }
 
         void Loop()
