@@ -45,7 +45,7 @@ public class CharController : MonoBehaviour
     /// <summary>
     /// Identity faces the base way; (0,1,0,0) is a 180 degree turn about Y, mirroring the sprite.
     /// </summary>
-    Quaternion left = new Quaternion(0, 0, 0, 1);
+    Quaternion left = Quaternion.identity;
     Quaternion right = new Quaternion(0, 1, 0, 0);
     #endregion
     #region Anim_bubble
@@ -58,7 +58,7 @@ public class CharController : MonoBehaviour
 
     #region Anim_efx_top
     private string flower_refreshingAnim = "flower_refreshing";
-    private string funmes_hotAnim = "fumes_hot";
+    private string fumes_hotAnim = "fumes_hot";
     private string speed_sprintAnim = "speed_sprint";
     #endregion
 
@@ -207,8 +207,7 @@ public class CharController : MonoBehaviour
     public Tween Turn(Quaternion q)
     {
         // Zero duration makes the turn instant; a new tween is made every frame while moving.
-        Tween tw = skeletonAnimation.transform.DOLocalRotateQuaternion(q, 0f).SetEase(Ease.Linear);
-        return tw;
+        return skeletonAnimation.transform.DOLocalRotateQuaternion(q, 0f).SetEase(Ease.Linear);
     }
 
     void UpdateCharacterIdleAnim()
@@ -238,7 +237,7 @@ public class CharController : MonoBehaviour
                 skeletonAnimation.AnimationName = idle_hotAnim;
                 moodSkeletonAnimation.AnimationName = sweat_hotAnim;
 
-                efxTopSkeletonAnimation.AnimationName = funmes_hotAnim;
+                efxTopSkeletonAnimation.AnimationName = fumes_hotAnim;
                 hotDialogObj.SetActive(true);
                 loveDialogObj.SetActive(false);
 

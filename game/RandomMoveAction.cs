@@ -40,7 +40,7 @@ class RandomMoveAction:BaseAction
         }
         OnStop();
     }
-    #region NvaMesh
+    #region NavMesh
     /// <summary>
     /// 在给定的导航范围内获得随机点
     /// </summary>
