@@ -123,7 +123,7 @@ namespace NORNERIO.Table
     /// <summary>
     /// 【整備】Capoo基礎數值
     /// </summary>
-    public class CapoBasicSetHelper
+    public class CapooBasicSetHelper
     {
         /// <summary>
         /// Same key type as CapooDefaultSetHelper but a separate map, filled from
@@ -135,7 +135,7 @@ namespace NORNERIO.Table
             var Table = TableManager.Instance.capoobasicsetTable;
             if (Table.Length == 0)
             {
-                Debug.LogError("CapoBasicSet Table Length = 0");
+                Debug.LogError("CapooBasicSet Table Length = 0");
                 return;
             }
             for (int i = 0; i < Table.Length; ++i)
@@ -147,7 +147,7 @@ namespace NORNERIO.Table
                 }
                 else
                 {
-                    Debug.Log("CapoBasicSetHelper.IDToItem duplicate key : " + i + "th data, " + Table[i].capoo_code);
+                    Debug.Log("CapooBasicSetHelper.IDToItem duplicate key : " + i + "th data, " + Table[i].capoo_code);
                 }
             }
         }

@@ -75,7 +75,7 @@ namespace NORNERIO.Table
                     CapooDefaultSetHelper.SetHelper();
                     break;
                 case TableName.CapooBasicSet:
-                    CapoBasicSetHelper.SetHelper();
+                    CapooBasicSetHelper.SetHelper();
                     break;
                 case TableName.CapooUpgradeSet:
                     CapooUpgradeSetHelper.SetHelper();
