@@ -110,7 +110,7 @@ public class CapooController : MonoBehaviour
 
     float mouseHoverCurrDuration = 0;
     float capooAppearAnimationDuration;
-    public float capooRecyleAnimationDuration { get; set; }
+    public float capooRecycleAnimationDuration { get; set; }
     float capooPooAnimationDuration;
 
     float capooInOutAnimationCurrDuration = 0;
@@ -180,7 +180,7 @@ public class CapooController : MonoBehaviour
         // Animation lengths are read from the Spine skeleton data; FindAnimation returns null if a
         // name is absent, which would fail here.
         capooAppearAnimationDuration = capooView.specialEffectAnimation.Skeleton.Data.FindAnimation("appears").Duration;
-        capooRecyleAnimationDuration = capooView.specialEffectAnimation.Skeleton.Data.FindAnimation("recycle").Duration;
+        capooRecycleAnimationDuration = capooView.specialEffectAnimation.Skeleton.Data.FindAnimation("recycle").Duration;
         capooPooAnimationDuration = capooView.pooObjectAnimation.Skeleton.Data.FindAnimation("start").Duration;
         characterRigidbody.bodyType = RigidbodyType2D.Dynamic;
 
@@ -222,7 +222,7 @@ public class CapooController : MonoBehaviour
 
         cameraController.SetBorderLimit(borderLimitOffsetWidth, borderLimitOffsetHeight, MainSystemController.Instance.localSystemSetting.extendedScreenSetting);
         cameraController.OnLeftMouseDown += onLeftMouseDown;
-        cameraController.OnMouseClick += OnRightMouseDown;
+        cameraController.OnMouseClick += OnRightMouseClick;
 
         // Pushes the clamped transform back to the form once the limits are known.
         UpdateTransformToForm();
@@ -366,7 +366,7 @@ public class CapooController : MonoBehaviour
         }
     }
 
-    private void OnRightMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+    private void OnRightMouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
         if (e.Button != System.Windows.Forms.MouseButtons.Right)
             return;
@@ -670,13 +670,13 @@ public class CapooController : MonoBehaviour
 
         if (UnityEngine.Random.Range(0, 2) == 0)
         {
-            var go = new Vector2(v.x + 1, v.y);
-            capooView.UpdateToward(v, go);
+            var destination = new Vector2(v.x + 1, v.y);
+            capooView.UpdateToward(v, destination);
         }
         else
         {
-            var go = new Vector2(v.x - 1, v.y);
-            capooView.UpdateToward(v, go);
+            var destination = new Vector2(v.x - 1, v.y);
+            capooView.UpdateToward(v, destination);
         }
     }
 
@@ -733,8 +733,8 @@ public class CapooController : MonoBehaviour
         characterRigidbody.velocity = Vector2.zero;
         characterRigidbody.mass = 0.001f;
         // A y rotation of 180 means facing right, so the jump goes right; otherwise left.
-        bool value = capooView.transform.localEulerAngles.y == 180;
-        Vector2 jumpF = new Vector2(value ? 10 : -10, 14);
+        bool facingRight = capooView.transform.localEulerAngles.y == 180;
+        Vector2 jumpF = new Vector2(facingRight ? 10 : -10, 14);
         characterRigidbody.AddForce(jumpF);
 
         capooView.BasicAir();
@@ -1015,19 +1015,18 @@ public class CapooController : MonoBehaviour
 
     public void UpdateTransformToForm()
     {
-        Vector3 po = new Vector3();
-        CharacterTransformBorderCheck(transform.position, out po);
-        transform.position = po;
+        Vector3 result = new Vector3();
+        CharacterTransformBorderCheck(transform.position, out result);
+        transform.position = result;
 
 
-        cameraController.Left = (int)po.x;
-        cameraController.Top = PositionHeightSwitch((int)po.y);
+        cameraController.Left = (int)result.x;
+        cameraController.Top = PositionHeightSwitch((int)result.y);
     }
 
     public void UpdateFormToTransform()
     {
-        var trans = new Vector2(cameraController.Left, PositionHeightSwitch(cameraController.Top));
-        transform.position = trans;
+        transform.position = new Vector2(cameraController.Left, PositionHeightSwitch(cameraController.Top));
     }
 
     public bool CharacterTransformBorderCheck(Vector3 pos, out Vector3 result)
@@ -1090,11 +1089,11 @@ public class CapooController : MonoBehaviour
     {
         public Vector2 Velocity { get; private set; }
         uint totalCount = 2;
-        public Queue<Vector2> tempPos = new Queue<Vector2>();
+        public Queue<Vector2> recentPositions = new Queue<Vector2>();
 
         public void Reset()
         {
-            tempPos.Clear();
+            recentPositions.Clear();
             Velocity = Vector2.zero;
         }
 
@@ -1102,17 +1101,17 @@ public class CapooController : MonoBehaviour
         {
             // Keeps only the last totalCount positions, dropping the oldest once the queue grows
             // past it.
-            tempPos.Enqueue(pos);
-            if (tempPos.Count > totalCount)
-                tempPos.Dequeue();
+            recentPositions.Enqueue(pos);
+            if (recentPositions.Count > totalCount)
+                recentPositions.Dequeue();
         }
 
         public void UpdateVelocity()
         {
             // Until two positions are recorded after a reset, Velocity stays zero, as Reset left it.
-            if (tempPos.Count < totalCount)
+            if (recentPositions.Count < totalCount)
                 return;
-            var data = tempPos.ToArray();
+            var data = recentPositions.ToArray();
             // With two samples kept, Velocity is the newest position minus the previous one, e.g.
             // (400,300) then (430,320) gives (30,20); this becomes the throw force when a drag is
             // released.

@@ -74,21 +74,20 @@ public class CapooControllerTutorial : MonoBehaviour
     public bool viewSwitched { get; set; }
     public bool IsStacked { get; set; }
     public bool IsStackUp { get; set; }
-    public float capooRecyleAnimationDuration { get; set; }
+    public float capooRecycleAnimationDuration { get; set; }
     void Start()
     {
         SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[2]);
         status = CapooStatus.appears;
         capooInOutAnimationCurrDuration = 0;
         capooAppearAnimationDuration = capooView.specialEffectAnimation.Skeleton.Data.FindAnimation("appears").Duration;
-        capooRecyleAnimationDuration = capooView.specialEffectAnimation.Skeleton.Data.FindAnimation("recycle").Duration;
+        capooRecycleAnimationDuration = capooView.specialEffectAnimation.Skeleton.Data.FindAnimation("recycle").Duration;
         characterRigidbody.bodyType = RigidbodyType2D.Dynamic;
         capooView.Initial();
         UIcameraController.Hide();
         UIInput.Init(UIInput.mascotmaker, UIInput.raycaster);
 
-        var pos = new UnityEngine.Vector2(cameraController.Left, cameraController.Top);
-        transform.position = pos;
+        transform.position = new UnityEngine.Vector2(cameraController.Left, cameraController.Top);
         taskBarHeight = 40;
         borderLimitTop = 0 - borderLimitOffsetHeight;
         borderLimitLeft = 0 - borderLimitOffsetWidth;
@@ -299,8 +298,8 @@ public class CapooControllerTutorial : MonoBehaviour
     }
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        var stackable = collision.gameObject.GetComponent<CapooControllerTutorial>();
-        if (stackable == null)
+        var otherCapoo = collision.gameObject.GetComponent<CapooControllerTutorial>();
+        if (otherCapoo == null)
         {
             return;
         }
@@ -310,9 +309,9 @@ public class CapooControllerTutorial : MonoBehaviour
         {
             MainSystemControllerTutorial.Instance.JoinCapooToPreCollection("capoo_002");
             capooView.Merge();
-            if (stackable != null)
+            if (otherCapoo != null)
             {
-                stackable.capooView.Merge();
+                otherCapoo.capooView.Merge();
             }
             MainSystemControllerTutorial.Instance.TutorialGo(MainSystemControllerTutorial.Instance.tutorialPhase);
         }
@@ -336,7 +335,7 @@ public class CapooControllerTutorial : MonoBehaviour
     /// </summary>
     private int PositionHeightSwitch(int posY)
     {
-        return cameraController.ScreenHeight - (int)posY;
+        return cameraController.ScreenHeight - posY;
     }
 
     public void UpdateTransformToForm()
@@ -349,8 +348,7 @@ public class CapooControllerTutorial : MonoBehaviour
     }
     public void UpdateFormToTransform()
     {
-        var pos = new UnityEngine.Vector2(cameraController.Left, PositionHeightSwitch(cameraController.Top));
-        transform.position = pos;
+        transform.position = new UnityEngine.Vector2(cameraController.Left, PositionHeightSwitch(cameraController.Top));
     }
     /// <summary>
     /// Clamps pos to the border limits in world Y; returns false when no clamping was needed.
@@ -358,8 +356,8 @@ public class CapooControllerTutorial : MonoBehaviour
     /// </summary>
     public bool CharacterTransformBorderCheck(Vector3 pos, out Vector3 result)
     {
-        var newTop = PositionHeightSwitch((int)borderLimitTop);
-        var newBottom = PositionHeightSwitch((int)borderLimitBottom);
+        var newTop = PositionHeightSwitch(borderLimitTop);
+        var newBottom = PositionHeightSwitch(borderLimitBottom);
         result = pos;
         if (borderLimitLeft <= pos.x && borderLimitRight >= pos.x && newTop >= pos.y && newBottom <= pos.y)
         {
@@ -398,30 +396,30 @@ public class CapooControllerTutorial : MonoBehaviour
         /// smoothed average.
         /// </summary>
         private uint totalCount = 2;
-        public Queue<UnityEngine.Vector2> tempPos = new Queue<UnityEngine.Vector2>();
+        public Queue<UnityEngine.Vector2> recentPositions = new Queue<UnityEngine.Vector2>();
 
         public void Reset()
         {
-            tempPos.Clear();
+            recentPositions.Clear();
             Velocity = UnityEngine.Vector2.zero;
         }
 
         public void Record(UnityEngine.Vector2 pos)
         {
-            tempPos.Enqueue(pos);
-            if (tempPos.Count > totalCount) 
+            recentPositions.Enqueue(pos);
+            if (recentPositions.Count > totalCount) 
             {
-                tempPos.Dequeue();
+                recentPositions.Dequeue();
             }
         }
 
         public void UpdateVelocity()
         {
-            if (tempPos.Count < totalCount)
+            if (recentPositions.Count < totalCount)
             {
                 return;
             }
-            var posArray = tempPos.ToArray();
+            var posArray = recentPositions.ToArray();
             Velocity = posArray[totalCount - 1] - posArray[0];
         }
     }

@@ -27,11 +27,11 @@ public class CapooMove : MonoBehaviour
     {
         float frameTotal = 0;
         // Compared against sqrMagnitude, so no square root is needed.
-        float dis2destSqrt = dis2dest * dis2dest;
+        float dis2destSqr = dis2dest * dis2dest;
         Vector3 _dir;
         // The small addend keeps a zero speed from dividing by zero.
         float _movetime = (info.to - info.target.position).magnitude / (info.speed + 0.0001f);   //计算所需要的移动时间
-        while ((info.to - info.target.position).sqrMagnitude > dis2destSqrt)
+        while ((info.to - info.target.position).sqrMagnitude > dis2destSqr)
         {
             yield return null;
             frameTotal += 1;

@@ -31,7 +31,7 @@ internal class CapooRandomHungry : BaseAction
             int hungryRangeMax = MainSystemController.Instance.gameParameters.hungryProbability;
             // Hungry takes rolls below hungryProbability; poo takes the next pooProbability
             // values. With 3 and 2, rolls 0-2 are hungry, 3-4 are poo, and 5-9 change nothing.
-            int pooRnageMax= hungryRangeMax + MainSystemController.Instance.gameParameters.pooProbability ;
+            int pooRangeMax= hungryRangeMax + MainSystemController.Instance.gameParameters.pooProbability ;
             if(rnd < MainSystemController.Instance.gameParameters.hungryProbability)
             {
                 controller.status = CapooStatus.hungry;
@@ -39,7 +39,7 @@ internal class CapooRandomHungry : BaseAction
                 MainSystemController.Instance.currStayActionCapooNumber +=1;
                 yield return null;
             }
-            else if(rnd >= hungryRangeMax && pooRnageMax > rnd)
+            else if(rnd >= hungryRangeMax && pooRangeMax > rnd)
             {
                 controller.status = CapooStatus.poo;
                 MainSystemController.Instance.currStayActionCapooNumber +=1;

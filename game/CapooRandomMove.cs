@@ -21,7 +21,7 @@ internal class CapooRandomMove : BaseAction
     public override void Initial(GameObject go)
     {
         base.Initial(go);
-        move = go.GetComponent<CapooMove>() as CapooMove;
+        move = go.GetComponent<CapooMove>();
         this.go = go;
         controller = go.GetComponent<CapooController>();
 
@@ -43,7 +43,7 @@ internal class CapooRandomMove : BaseAction
             // Roll runs from 0 to one below the weight total. With weights 2, 3, 3, 2, rolls 0-1
             // idle, 2-4 walk, 5-7 run, 8-9 wild.
             int totalRandom = GetRandomInt(idle+walk+run+wild);
-            Vector3 m = new Vector3();
+            Vector3 offset = new Vector3();
             CapooMove.MoveInfo moveInfo = new CapooMove.MoveInfo();
             // Idle leaves the offset at zero, so the move below targets the current position.
             if(totalRandom < idle)
@@ -57,7 +57,7 @@ internal class CapooRandomMove : BaseAction
                 int wildRangeMax = MainSystemController.Instance.gameParameters.wildRadius;
                 // Integer Random.Range excludes the maximum, so each axis offset is from -radius
                 // to radius - 1.
-                m = new Vector3(Random.Range(-wildRangeMax, wildRangeMax), Random.Range(-wildRangeMax, wildRangeMax), 0);
+                offset = new Vector3(Random.Range(-wildRangeMax, wildRangeMax), Random.Range(-wildRangeMax, wildRangeMax), 0);
                 controller.StartRecordDistance(controller.movedistance);
             }
             else if(totalRandom >= idle+walk && run >= 0)
@@ -66,7 +66,7 @@ internal class CapooRandomMove : BaseAction
                     controller.status = CapooStatus.run;
                 moveInfo.speed = Speed * MainSystemController.Instance.gameParameters.runSpeed;
                 int runRangeMax = MainSystemController.Instance.gameParameters.runRadius;
-                m = new Vector3(Random.Range(-runRangeMax, runRangeMax), Random.Range(-runRangeMax, runRangeMax), 0);
+                offset = new Vector3(Random.Range(-runRangeMax, runRangeMax), Random.Range(-runRangeMax, runRangeMax), 0);
                 controller.StartRecordDistance(controller.movedistance);
             }
             else if(totalRandom >= idle && walk >= 0)
@@ -75,14 +75,14 @@ internal class CapooRandomMove : BaseAction
                     controller.status = CapooStatus.walk;
                 moveInfo.speed = Speed * MainSystemController.Instance.gameParameters.walkSpeed;
                 int walkRangeMax = MainSystemController.Instance.gameParameters.walkRadius;
-                m = new Vector3(Random.Range(-walkRangeMax, walkRangeMax), Random.Range(-walkRangeMax, walkRangeMax), 0);
+                offset = new Vector3(Random.Range(-walkRangeMax, walkRangeMax), Random.Range(-walkRangeMax, walkRangeMax), 0);
                 controller.StartRecordDistance(controller.movedistance);
             }
 
             // Target is the current position plus the chosen offset on x and y only; z is left
             // unchanged.
             moveInfo.target = go.transform;
-            moveInfo.to = go.transform.position + m;
+            moveInfo.to = go.transform.position + offset;
             if(controller != null)
                 controller.capooView.UpdateToward(go.transform.position, moveInfo.to); //更新朝向
             yield return move.MoveTo(moveInfo);

@@ -66,9 +66,9 @@ public class CapooView : CapooViewTutorial
     /// <summary>Reads the body, face, mood, top effect, bottom effect and talk tracks of a table action, and reports its play.</summary>
     void TakeAction(string actionName, out string[] names, out bool[] loops)
     {
-        var a = CapooActionHelper.GetByID(actionName);
-        names = new[] { a.body, a.face, a.mood, a.effectTop, a.effectBot, a.talk };
-        loops = new[] { a.body_loop, a.face_loop, a.mood_loop, a.effectTop_loop, a.effectBot_loop, a.talk_loop };
+        var action = CapooActionHelper.GetByID(actionName);
+        names = new[] { action.body, action.face, action.mood, action.effectTop, action.effectBot, action.talk };
+        loops = new[] { action.body_loop, action.face_loop, action.mood_loop, action.effectTop_loop, action.effectBot_loop, action.talk_loop };
         OnAnimationPlay?.Invoke(actionName, 1);
     }
 

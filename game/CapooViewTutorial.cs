@@ -45,7 +45,7 @@ public class CapooViewTutorial : MonoBehaviour
     /// Identity rotation; the quaternion below is a half turn about Y, which mirrors the character
     /// horizontally.
     /// </summary>
-    private readonly Quaternion left = new Quaternion(0, 0, 0, 1);
+    private readonly Quaternion left = Quaternion.identity;
     private readonly Quaternion right = new Quaternion(0, 1, 0, 0);
 
     [TitleAttribute("Audio")]
@@ -82,7 +82,7 @@ public class CapooViewTutorial : MonoBehaviour
     {
         // Places the slot at index 4 on the body's "talk" bone, so talk animations played there
         // appear at that bone.
-        SetBontPosition("talk", skeletonAnimations[4]);
+        SetBonePosition("talk", skeletonAnimations[4]);
 
         // The enumerators are created once and reused, so StopCoroutine then StartCoroutine
         // resumes the same loop instead of stacking a second pulse on the image.
@@ -94,7 +94,7 @@ public class CapooViewTutorial : MonoBehaviour
     /// <summary>
     /// Does nothing if the body skeleton has no bone with that name.
     /// </summary>
-    void SetBontPosition(string boneName, SkeletonAnimation skeletonAnimations)
+    void SetBonePosition(string boneName, SkeletonAnimation target)
     {
         Bone capooTalkBone = body.skeleton.FindBone(boneName);
         Vector2 newPosition;
@@ -104,7 +104,7 @@ public class CapooViewTutorial : MonoBehaviour
             // The bone position is computed in skeleton space but written as localPosition, so
             // this relies on the target being positioned relative to the body; the z comes from
             // the target's world position.
-            skeletonAnimations.transform.localPosition = new Vector3(newPosition.x, newPosition.y, skeletonAnimations.transform.position.z);
+            target.transform.localPosition = new Vector3(newPosition.x, newPosition.y, target.transform.position.z);
         }
     }
 
@@ -202,7 +202,7 @@ public class CapooViewTutorial : MonoBehaviour
                 Appears();
                 break;
             case CapooStatus.recyle:
-                Recyle();
+                Recycle();
                 break;
             case CapooStatus.hungry:
                 BasicHungry();
@@ -639,7 +639,7 @@ public class CapooViewTutorial : MonoBehaviour
             backObject.GetComponent<MeshRenderer>().enabled = true;  //背後
     }
 
-    private void Recyle()
+    private void Recycle()
     {
         PlayCapooSound(SoundRef.HideCapoo, false);
         specialEffectAnimation.state.SetAnimation(0, "recycle", false);
@@ -706,8 +706,7 @@ public class CapooViewTutorial : MonoBehaviour
     public Tween Turn(Quaternion q)
     {
         // Zero duration, so the rotation applies on the next tween update rather than animating.
-        Tween move = transform.DOLocalRotateQuaternion(q, 0).SetEase(Ease.Linear); ;
-        return move;
+        return transform.DOLocalRotateQuaternion(q, 0).SetEase(Ease.Linear);
     }
     public void UpdateToward(Vector3 start, Vector3 destination)
     {

@@ -69,7 +69,7 @@ public class GenerateCapooController : MonoBehaviour
         capoo.capooView.StopAllCoroutines();
         capoo.transform.SetParent(null);
         capoo.status = CapooStatus.recyle;
-        yield return new WaitForSeconds(capoo.capooRecyleAnimationDuration);
+        yield return new WaitForSeconds(capoo.capooRecycleAnimationDuration);
         Destroy(capoo.gameObject);
     }
 }

@@ -53,7 +53,7 @@ public class GenerateCapooControllerTutorial : MonoBehaviour
         capoo.actionPlayer.End();
         capoo.transform.SetParent(null);
         capoo.status = CapooStatus.recyle;
-        yield return new WaitForSeconds(capoo.capooRecyleAnimationDuration);
+        yield return new WaitForSeconds(capoo.capooRecycleAnimationDuration);
         Destroy(capoo.gameObject);
     }
 }

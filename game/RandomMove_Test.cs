@@ -15,7 +15,7 @@ internal class RandomMove_Test : BaseAction
     public override void Initial(GameObject go)
     {
         base.Initial(go);
-        move = go.GetComponent<CapooMove>() as CapooMove;
+        move = go.GetComponent<CapooMove>();
         this.go = go;
         controller = go.GetComponent<CapooController>();
 
@@ -30,12 +30,12 @@ internal class RandomMove_Test : BaseAction
             var rnd = GetRandomInt();
 
             // Integer offsets from -500 to 499 on x and y; the upper bound is exclusive.
-            Vector3 m = new Vector3(Random.Range(-500, 500), Random.Range(-500, 500), 0);
+            Vector3 offset = new Vector3(Random.Range(-500, 500), Random.Range(-500, 500), 0);
             
             CapooMove.MoveInfo moveInfo = new CapooMove.MoveInfo();
  
             moveInfo.target = go.transform;
-            moveInfo.to = go.transform.position + m;
+            moveInfo.to = go.transform.position + offset;
             // Facing is set before the move starts so the sprite faces the destination.
             if(controller != null)
                 controller.capooView.UpdateToward(go.transform.position, moveInfo.to); //更新朝向

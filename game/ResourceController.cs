@@ -552,20 +552,20 @@ public class ResourceController : MonoBehaviour
         StartCoroutine(_LoadResource(Type.poo, _capooInfo));
         // The collider is scaled by collider_Adjust, e.g. size (1, 2) with "1.5" becomes (1.5, 3);
         // a value that fails to parse, or equals 1, leaves it unchanged.
-        if (float.TryParse(_capooInfo.collider_Adjust, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n))
+        if (float.TryParse(_capooInfo.collider_Adjust, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var colliderScale))
         {
-            if (!n.Equals(1f)&&Collider!=null)
+            if (!colliderScale.Equals(1f)&&Collider!=null)
             {
                 // This multiplies the current size, so running Build twice on one instance applies
                 // the factor again.
-                var colliderSize = new Vector2(Collider.size.x * n, Collider.size.y * n);
+                var colliderSize = new Vector2(Collider.size.x * colliderScale, Collider.size.y * colliderScale);
                 Collider.size = colliderSize;
             }
         }
         
     }
 
-    private Coroutine c;
+    private Coroutine checkCoroutine;
     /// <summary>
     /// Polls isReady once per frame and fires the callback the first frame every slot is true.
     /// </summary>
@@ -583,17 +583,17 @@ public class ResourceController : MonoBehaviour
         if (isAllReady)
         {
             action?.Invoke();
-            StopCoroutine(c);
+            StopCoroutine(checkCoroutine);
             yield break;
         }
         yield return null;
-        // Each frame that is not ready starts a new polling coroutine, which replaces c.
+        // Each frame that is not ready starts a new polling coroutine, which replaces checkCoroutine.
         CheckAllPartGenerate(action);
     }
 
     public void CheckAllPartGenerate(UnityAction action)
     {
-        c = StartCoroutine(_CheckAllPartGenerate(action));
+        checkCoroutine = StartCoroutine(_CheckAllPartGenerate(action));
     }
     /// <summary>
     /// Resets readiness and animation slots before starting the poll and the load, so the poll

@@ -115,8 +115,8 @@ public class SerialSpriteAnimator : MonoBehaviour
         {
             // Frame index is the share of the clip elapsed times the frame count, e.g. 0.5s of a
             // 1s clip with 8 frames shows frame 4.
-            var xidx = Mathf.FloorToInt(loopTime / anim.ClipDuration * anim.imgs.Length);
-            renderer.sprite = anim.imgs[xidx];
+            var frameIndex = Mathf.FloorToInt(loopTime / anim.ClipDuration * anim.imgs.Length);
+            renderer.sprite = anim.imgs[frameIndex];
             yield return null;
             totalTime += Time.deltaTime;
             loopTime += Time.deltaTime;

@@ -44,7 +44,7 @@ public class SimpleCapooStatusView : MonoBehaviour
         // Only the working-area width and height reach the label; the offset and form-size values
         // read above are not shown.
         string text = $"WorkingAreaWidth: {capoo.cameraController.WorkingAreaWidth}\nWorkingAreaHeight: {capoo.cameraController.WorkingAreaHeight}";
-        debugText.text = $"{text}";
+        debugText.text = text;
     }
 
     private void SwitchDebugMessage()
@@ -63,7 +63,7 @@ public class SimpleCapooStatusView : MonoBehaviour
             capoo.characterRigidbody.gravityScale = 0;
             // Velocity is cleared along with gravity so the body stops where it is instead of
             // drifting on its remaining momentum.
-            capoo.characterRigidbody.velocity = new Vector2(0.0f, 0.0f);
+            capoo.characterRigidbody.velocity = Vector2.zero;
         } else {
             capoo.characterRigidbody.gravityScale = 1;
         }
@@ -79,8 +79,7 @@ public class SimpleCapooStatusView : MonoBehaviour
 
     private void RefreshStatus()
     {
-        string statusText = $"Status: {capoo.status}";
-        this.statusText.text = statusText;
+        statusText.text = $"Status: {capoo.status}";
     }
 
     private void PlayAnimation(string animationName)

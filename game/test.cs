@@ -9,12 +9,12 @@ public class test : MonoBehaviour
     /// Created once in Awake, so start after Stop resumes the same count instead of restarting.
     /// After the last log it stays finished.
     /// </summary>
-    IEnumerator ienum;
+    IEnumerator countRoutine;
     public ActionPlayer actionPlayer;
 
     void Awake()
     {
-        ienum = count();
+        countRoutine = count();
     }
 
     IEnumerator count()
@@ -31,13 +31,13 @@ public class test : MonoBehaviour
     [Button]
     public void Stop()
     {
-        StopCoroutine(ienum);
+        StopCoroutine(countRoutine);
         actionPlayer.End();
     }
     [Button]
     public void start()
     {
-        StartCoroutine(ienum);
+        StartCoroutine(countRoutine);
         actionPlayer.StartCoroutineRun();
     }
 

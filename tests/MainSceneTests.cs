@@ -416,7 +416,7 @@ namespace Tests
             Assert.Equal("recycle", a.capooView.specialEffectAnimation.AnimationName);
             Assert.False(Generate.GetCharacterExist("capoo_001"));
             Assert.Equal(one, Generate.GetCharacterExist("capoo_002"));
-            Run(a.capooRecyleAnimationDuration + 0.04f);
+            Run(a.capooRecycleAnimationDuration + 0.04f);
             Assert.True(a == null);
             Assert.Equal(one, b != null);
         }
