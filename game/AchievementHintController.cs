@@ -25,8 +25,8 @@ public class AchievementHintController : MonoBehaviour
 
     public SkeletonAnimation emblemAnimation;
 
-    string stage1BGAnmationName = "start";
-    string stage2BGAnmationName = "stand";
+    string stage1BGAnimationName = "start";
+    string stage2BGAnimationName = "stand";
 
     private void Start()
     {
@@ -85,7 +85,7 @@ public class AchievementHintController : MonoBehaviour
         {
             // A null eventData counts as a left click, so these handlers can also be invoked from
             // code.
-            if (eventData != null && eventData.button != 0)
+            if (eventData != null && eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
             {
                 return;
             }
@@ -96,7 +96,7 @@ public class AchievementHintController : MonoBehaviour
 
         view.copyLinkButton.OnClick += new UIPointerEventHandler.PointerEventDel((eventData) =>
         {
-            if (eventData != null && eventData.button != 0)
+            if (eventData != null && eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
             {
                 return;
             }
@@ -108,7 +108,7 @@ public class AchievementHintController : MonoBehaviour
 
         view.achievementDirectButton.OnClick += new UIPointerEventHandler.PointerEventDel((eventData) =>
         {
-            if (eventData != null && eventData.button != 0)
+            if (eventData != null && eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
             {
                 return;
             }
@@ -123,11 +123,11 @@ public class AchievementHintController : MonoBehaviour
 
         // Waits the full length of the "start" clip before looping "stand", so the background
         // appears only once the intro has played.
-        float emblemStartAnimationLen = emblemAnimation.skeleton.Data.FindAnimation(stage1BGAnmationName).Duration;
-        emblemAnimation.state.SetAnimation(0, stage1BGAnmationName, false);
+        float emblemStartAnimationLen = emblemAnimation.skeleton.Data.FindAnimation(stage1BGAnimationName).Duration;
+        emblemAnimation.state.SetAnimation(0, stage1BGAnimationName, false);
         yield return new WaitForSeconds(emblemStartAnimationLen);
 
-        emblemAnimation.state.SetAnimation(0, stage2BGAnmationName, true);
+        emblemAnimation.state.SetAnimation(0, stage2BGAnimationName, true);
         background.SetActive(true);
     }
 }

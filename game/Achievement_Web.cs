@@ -56,20 +56,20 @@ public class Achievement_Web : MonoBehaviour
     }
 
     /// <summary>
-    /// A page's ids are consecutive, starting at pageNum * achlenth + 1. Page 2 with 5 entries
+    /// A page's ids are consecutive, starting at pageNum * achLength + 1. Page 2 with 5 entries
     /// covers ids 11 to 15, with icons "emblem_03_1" to "emblem_03_5".
     /// </summary>
-    void fillPage(int pageNum, int achlenth, popPage page)
+    void fillPage(int pageNum, int achLength, popPage page)
     {
-        page.emblem_data = new emblem[achlenth];
+        page.emblem_data = new emblem[achLength];
 
-        for (int i = 0; i < achlenth; i++)
+        for (int i = 0; i < achLength; i++)
         {
             page.emblem_data[i] = new emblem();
         }
 
 
-        var idNum = (int)((pageNum * achlenth) + 1);
+        var idNum = (pageNum * achLength) + 1;
 
         page.desc = new languageObj();
         page.method = new languageObj();
@@ -83,7 +83,7 @@ public class Achievement_Web : MonoBehaviour
         page.method.en = game_AchieveString[game_Achievement[idNum].method].en;
 
 
-        for (int i = 0; i < achlenth; i++)
+        for (int i = 0; i < achLength; i++)
         {
             page.emblem_data[i].id = idNum + i;
             page.emblem_data[i].icon = "emblem_" + (pageNum + 1).ToString("D2") + "_" + (i + 1).ToString();
@@ -129,7 +129,7 @@ public class Achievement_Web : MonoBehaviour
             fillPage(i, 5, pages[i]);
         }
 
-        Debug.Log(JsonConvert.SerializeObject(pages).ToString());
+        Debug.Log(JsonConvert.SerializeObject(pages));
 
     }
 

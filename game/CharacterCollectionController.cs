@@ -84,24 +84,24 @@ public class CharacterCollectionController : MonoBehaviour
     private void SetCurrPageDatas(List<CharacterCollection> data)
     {
         currPageDatas = new List<CollectionPageDisplay>();
-        var maxPeerPageIndex = view.collectionNodes.Length;
-        var myCounter = 0;
-        var pages = new List<CharacterCollection>();
+        var capacity = view.collectionNodes.Length;
+        var pageItemCount = 0;
+        var pageItems = new List<CharacterCollection>();
         for (int i = 0; i < data.Count; i++)
         {
-            pages.Add(data[i]);
-            myCounter++;
+            pageItems.Add(data[i]);
+            pageItemCount++;
             // The second test closes the last, partly filled page so the remaining items are not
             // lost.
-            if (myCounter == maxPeerPageIndex || i + 1 == data.Count)
+            if (pageItemCount == capacity || i + 1 == data.Count)
             {
                 currPageDatas.Add(new CollectionPageDisplay
                 {
-                    pageCollections = pages
+                    pageCollections = pageItems
 
                 });
-                pages = new List<CharacterCollection>();
-                myCounter = 0;
+                pageItems = new List<CharacterCollection>();
+                pageItemCount = 0;
             }
         }
     }
@@ -112,16 +112,15 @@ public class CharacterCollectionController : MonoBehaviour
         // click.
         if (pointerEventData != null && pointerEventData.button != PointerEventData.InputButton.Left)
             return;
-        var parsed = int.TryParse(view.currPage.text, out var result);
-        if (parsed)
+        if (int.TryParse(view.currPage.text, out var result))
         {
-            var modifiedCounter = result + value;
+            var moveToPage = result + value;
             // Pages are numbered from 1; a step past either end is ignored instead of wrapping.
-            if (modifiedCounter < 1 || modifiedCounter > currPageDatas.Count)
+            if (moveToPage < 1 || moveToPage > currPageDatas.Count)
                 return;
 
-            view.DisplayCollection(currPageDatas, modifiedCounter);
-            PageModifyButtonHide(modifiedCounter);
+            view.DisplayCollection(currPageDatas, moveToPage);
+            PageModifyButtonHide(moveToPage);
         }
     }
 
@@ -174,17 +173,17 @@ public class CharacterCollectionController : MonoBehaviour
     // Character Setting SummoIcon False After Clear All Button Pressed
     public void ResetEachCharacterToUnSummoned()
     {
-        foreach (var view in view.collectionNodes)
+        foreach (var node in view.collectionNodes)
         {
-            view.ResetToUnSummoned();
+            node.ResetToUnSummoned();
         }
     }
 
     public void HideAllBugcatsName()
     {
-        foreach (var view in view.collectionNodes)
+        foreach (var node in view.collectionNodes)
         {
-            view.HideBugcatName();
+            node.HideBugcatName();
         }
     }
 

@@ -13,7 +13,7 @@ public class CharacterCollectionControllerTutorial : MonoBehaviour
         SetAllClearUIButton(); //套用按鈕狀態
 
         view.previousButton.OnClick += (eventData) => { OnPageModify(eventData, -1); };
-        view.nextButton.OnClick += (eventData) => { OnPageModify(eventData, 1); }; ;
+        view.nextButton.OnClick += (eventData) => { OnPageModify(eventData, 1); };
 
         // Only a left click during tutorial phase 7 clears the characters; in any other phase the
         // button does nothing.
@@ -46,22 +46,22 @@ public class CharacterCollectionControllerTutorial : MonoBehaviour
         // pages of 3, 3 and 1. Empty data gives no pages, but page 1 is still requested.
         currPageDatas = new List<CollectionPageDisplay>();
         int capacity = view.collectionNodes.Length;
-        int tempNumber = 0;
-        List<CharacterCollection> temp = new List<CharacterCollection>();
+        int pageItemCount = 0;
+        List<CharacterCollection> pageItems = new List<CharacterCollection>();
         for (int i = 0; i < data.Count; i++)
         {
-            temp.Add(data[i]);
-            tempNumber++;
+            pageItems.Add(data[i]);
+            pageItemCount++;
 
-            if (tempNumber == capacity || i + 1 == data.Count)
+            if (pageItemCount == capacity || i + 1 == data.Count)
             {
-                currPageDatas.Add(new CollectionPageDisplay { pageCollections = temp });
-                temp = new List<CharacterCollection>();
-                tempNumber = 0;
+                currPageDatas.Add(new CollectionPageDisplay { pageCollections = pageItems });
+                pageItems = new List<CharacterCollection>();
+                pageItemCount = 0;
             }
         }
 
-        view.DisplayColection(currPageDatas, 1);
+        view.DisplayCollection(currPageDatas, 1);
     }
 
     public void OnPageModify(PointerEventData pointerEventData, int value)
@@ -78,7 +78,7 @@ public class CharacterCollectionControllerTutorial : MonoBehaviour
             if (moveToPage < 1 || moveToPage > currPageDatas.Count)
                 return;
 
-            view.DisplayColection(currPageDatas, moveToPage);
+            view.DisplayCollection(currPageDatas, moveToPage);
         }
 
     }
@@ -103,8 +103,7 @@ public class CharacterCollectionControllerTutorial : MonoBehaviour
 
     public void ResetEachCharacterToUnSummoned()
     {
-        CharacterCollectionNodeViewTutorial[] each = view.collectionNodes;
-        foreach (var node in each)
+        foreach (var node in view.collectionNodes)
         {
             node.ResetToUnSummoned();
         }

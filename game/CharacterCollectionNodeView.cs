@@ -39,12 +39,12 @@ public class CharacterCollectionNodeView : MonoBehaviour
     public void Initial(CharacterCollection data)
     {
         // 已生成
-        var allowGenerate = false;
+        var alreadyGenerated = false;
         // Whether this character is already on the desktop decides the summoned background and the
         // recycle button.
-        allowGenerate = GenerateCapooController.Instance.GetCharacterExist(data.collect_id);
-        summonedBackground.SetActive(allowGenerate);
-        recycleButton.gameObject.SetActive(allowGenerate);
+        alreadyGenerated = GenerateCapooController.Instance.GetCharacterExist(data.collect_id);
+        summonedBackground.SetActive(alreadyGenerated);
+        recycleButton.gameObject.SetActive(alreadyGenerated);
 
         #region Left Click
         // Listeners are removed before new ones are added because Initial runs again on every page
@@ -122,7 +122,7 @@ public class CharacterCollectionNodeView : MonoBehaviour
             summonedBackground.SetActive(false);
 
             MainSystemController.Instance.collectionController.SetAllClearUIButton();
-            SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[3]);
+            SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[(int)SoundRef.ClickButton]);
         };
 
         recycleButton.RemoveAllOnPressEvents();
@@ -167,14 +167,14 @@ public class CharacterCollectionNodeView : MonoBehaviour
     {
         // Places the built model in the slot at the scale and offset used by the collection
         // layout; models not yet acquired are filled with the dark notCollectCapoo colour.
-        GameObject thiccGO = capooGO;
-        thiccGO.transform.parent = gameObject.transform;
-        thiccGO.transform.localScale = new Vector3(16, 16, 16);
-        thiccGO.transform.localPosition = new Vector3(0.19f, -25.9f, 0);
+        GameObject modelGO = capooGO;
+        modelGO.transform.parent = gameObject.transform;
+        modelGO.transform.localScale = new Vector3(16, 16, 16);
+        modelGO.transform.localPosition = new Vector3(0.19f, -25.9f, 0);
         questionIconObject.SetActive(false);
 
         if (!data.acquired)
-           CapooCollectionView.FillColor(thiccGO.transform.GetComponentsInChildren<Renderer>(), notCollectCapoo);
+           CapooCollectionView.FillColor(modelGO.transform.GetComponentsInChildren<Renderer>(), notCollectCapoo);
 
         if (data.isNewGain)
             _resourceController.capooView.skeletonAnimations[4].AnimationName = "talk_new";
@@ -309,10 +309,10 @@ public class CharacterCollectionNodeView : MonoBehaviour
         });
 
         // These transform steps run straight after Build is started, not inside its callback.
-        GameObject thiccGO = capooGO;
-        thiccGO.transform.parent = gameObject.transform;
-        thiccGO.transform.localScale = new Vector3(16, 16, 16);
-        thiccGO.transform.localPosition = new Vector3(0.19f, -25.9f, 0);
+        GameObject modelGO = capooGO;
+        modelGO.transform.parent = gameObject.transform;
+        modelGO.transform.localScale = new Vector3(16, 16, 16);
+        modelGO.transform.localPosition = new Vector3(0.19f, -25.9f, 0);
     }
     #endregion
 

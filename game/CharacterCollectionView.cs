@@ -108,7 +108,7 @@ public class CharacterCollectionView : MonoBehaviour
                 return;
 
             allClearButtonEffectController.DoScale(new Vector3(1.1f, 1.1f, 1));
-            SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[3]);
+            SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[(int)SoundRef.ClickButton]);
 
         };
         allClearButton.OnRelease += eventData =>

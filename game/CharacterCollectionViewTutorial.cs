@@ -29,7 +29,7 @@ public class CharacterCollectionViewTutorial : MonoBehaviour
 	/// page is 1-based: page 1 reads data[0]. Slots beyond the page's entry count are cleared, so a
 	/// page with 3 entries fills slots 0 to 2.
 	/// </summary>
-	public void DisplayColection(List<CollectionPageDisplay> data, int page)
+	public void DisplayCollection(List<CollectionPageDisplay> data, int page)
 	{
 		currPage.text = page.ToString();
 		maxPage.text = data.Count.ToString();
@@ -75,7 +75,7 @@ public class CharacterCollectionViewTutorial : MonoBehaviour
 			// not interactable.
 			if (!allClearUIButton.interactable) return;
 			allClearButtonEffectController.DoScale(new Vector3(1.1f, 1.1f, 1));
-			SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[3]);
+			SoundManager.Instance.SystemSound.PlayOneShot(SoundManager.Instance.sounds[(int)SoundRef.ClickButton]);
 		};
 		allClearButton.OnRelease += (eventData) => {
 			if (eventData.button != PointerEventData.InputButton.Left) return;

@@ -30,13 +30,13 @@ public class CharacterReceiveHintController : MonoBehaviour
 
     private CharacterPreCollection currData;
 
-    private string stage1BGAnmationName = "start";
-    private string stage2BGAnmationName = "stand";
-    private string stage3BGAnmationName = "end";
+    private string stage1BGAnimationName = "start";
+    private string stage2BGAnimationName = "stand";
+    private string stage3BGAnimationName = "end";
 
-    private string stage1EffectAnmationName = "start";
-    private string stage2EffectAnmationName = "stand";
-    private string stage3EffectAnmationName = "end";
+    private string stage1EffectAnimationName = "start";
+    private string stage2EffectAnimationName = "stand";
+    private string stage3EffectAnimationName = "end";
 
     private float stage1Duration;
     private float stage2Duration;
@@ -74,8 +74,8 @@ public class CharacterReceiveHintController : MonoBehaviour
 
     IEnumerator DisplayReceiveHint()
     {
-        SetAnimation(backgroundAnimation,stage1BGAnmationName, false);
-        SetAnimation(effectAnimation, stage1EffectAnmationName, false);
+        SetAnimation(backgroundAnimation,stage1BGAnimationName, false);
+        SetAnimation(effectAnimation, stage1EffectAnimationName, false);
 
         betweenStageWaitDuration = stage1Duration;
         // The character appears two thirds of the way through the first stage, then the rest of
@@ -86,8 +86,8 @@ public class CharacterReceiveHintController : MonoBehaviour
 
         yield return new WaitForSeconds(betweenStageWaitDuration * (1f / 3f));
 
-        SetAnimation(backgroundAnimation, stage2BGAnmationName, true);
-        SetAnimation(effectAnimation, stage2EffectAnmationName, true);
+        SetAnimation(backgroundAnimation, stage2BGAnimationName, true);
+        SetAnimation(effectAnimation, stage2EffectAnimationName, true);
 
         confirmButton.gameObject.SetActive(true);
     }
@@ -136,12 +136,12 @@ public class CharacterReceiveHintController : MonoBehaviour
         thisCamera.Left = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width / 2 - (int)(thisCamera.MascotFormSize.x / 2);
         thisCamera.Top = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height / 2 - (int)(thisCamera.MascotFormSize.y / 2);
 
-        float backgroundAnimation_s1Dur = backgroundAnimation.Skeleton.Data.FindAnimation(stage1BGAnmationName).Duration;
-        float backgroundAnimation_s2Dur = backgroundAnimation.Skeleton.Data.FindAnimation(stage2BGAnmationName).Duration;
-        float backgroundAnimation_s3Dur = backgroundAnimation.Skeleton.Data.FindAnimation(stage3BGAnmationName).Duration;
-        float effectAnimation_s1Dur = effectAnimation.Skeleton.Data.FindAnimation(stage1EffectAnmationName).Duration;
-        float effectAnimation_s2Dur = effectAnimation.Skeleton.Data.FindAnimation(stage2EffectAnmationName).Duration;
-        float effectAnimation_s3Dur = effectAnimation.Skeleton.Data.FindAnimation(stage3EffectAnmationName).Duration;
+        float backgroundAnimation_s1Dur = backgroundAnimation.Skeleton.Data.FindAnimation(stage1BGAnimationName).Duration;
+        float backgroundAnimation_s2Dur = backgroundAnimation.Skeleton.Data.FindAnimation(stage2BGAnimationName).Duration;
+        float backgroundAnimation_s3Dur = backgroundAnimation.Skeleton.Data.FindAnimation(stage3BGAnimationName).Duration;
+        float effectAnimation_s1Dur = effectAnimation.Skeleton.Data.FindAnimation(stage1EffectAnimationName).Duration;
+        float effectAnimation_s2Dur = effectAnimation.Skeleton.Data.FindAnimation(stage2EffectAnimationName).Duration;
+        float effectAnimation_s3Dur = effectAnimation.Skeleton.Data.FindAnimation(stage3EffectAnimationName).Duration;
 
         // Each stage lasts as long as the longer of its background and effect animations, so
         // neither is cut short.

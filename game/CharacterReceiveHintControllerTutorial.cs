@@ -21,12 +21,12 @@ public class CharacterReceiveHintControllerTutorial : MonoBehaviour
 	[TitleAttribute("Button")]
 	public UIPointerEventHandler confirmButton;
 
-	private string stage1BGAnmationName = "start";
-	private string stage2BGAnmationName = "stand";
-	private string stage3BGAnmationName = "end";
-	private string stage1EffectAnmationName = "start";
-	private string stage2EffectAnmationName = "stand";
-	private string stage3EffectAnmationName = "end";
+	private string stage1BGAnimationName = "start";
+	private string stage2BGAnimationName = "stand";
+	private string stage3BGAnimationName = "end";
+	private string stage1EffectAnimationName = "start";
+	private string stage2EffectAnimationName = "stand";
+	private string stage3EffectAnimationName = "end";
 	
 	private CharacterPreCollection currData;
 
@@ -64,14 +64,14 @@ public class CharacterReceiveHintControllerTutorial : MonoBehaviour
 	/// </summary>
 	IEnumerator DisplayReceiveHint()
 	{
-		SetAnimation(backgroundAnimation, stage1BGAnmationName);
-		SetAnimation(effectAnimation, stage1EffectAnmationName);
+		SetAnimation(backgroundAnimation, stage1BGAnimationName);
+		SetAnimation(effectAnimation, stage1EffectAnimationName);
 		betweenStageWaitDuration = stage1Duration;
 		yield return new WaitForSeconds(betweenStageWaitDuration * (2f / 3));
 		GenerateCapooDemo(currData.collectID);
 		yield return new WaitForSeconds(betweenStageWaitDuration * (1f / 3));
-		SetAnimation(backgroundAnimation, stage2BGAnmationName, true);
-		SetAnimation(effectAnimation, stage2EffectAnmationName, true);
+		SetAnimation(backgroundAnimation, stage2BGAnimationName, true);
+		SetAnimation(effectAnimation, stage2EffectAnimationName, true);
 		confirmButton.gameObject.SetActive(true);
 	}
 
@@ -113,17 +113,17 @@ public class CharacterReceiveHintControllerTutorial : MonoBehaviour
 		thisCamera.Left = Screen.PrimaryScreen.WorkingArea.Width / 2 - (int)(thisCamera.MascotFormSize.x / 2);
 		thisCamera.Top = Screen.PrimaryScreen.WorkingArea.Height / 2 - (int)(thisCamera.MascotFormSize.y / 2);
 
-		float stage1BGAnimationDuration = backgroundAnimation.Skeleton.Data.FindAnimation(stage1BGAnmationName).Duration;
-		float stage2BGAnimationDuration = backgroundAnimation.Skeleton.Data.FindAnimation(stage2BGAnmationName).Duration;
-		float stage3BGAnimationDuration = backgroundAnimation.Skeleton.Data.FindAnimation(stage3BGAnmationName).Duration;
-		float stage1EffectAnimationDuration = effectAnimation.Skeleton.Data.FindAnimation(stage1EffectAnmationName).Duration;
-		float stage2EffectAnimationDuration = effectAnimation.Skeleton.Data.FindAnimation(stage2EffectAnmationName).Duration;
-		float Est3EffectAnimationDuration = effectAnimation.Skeleton.Data.FindAnimation(stage3EffectAnmationName).Duration;
+		float stage1BGAnimationDuration = backgroundAnimation.Skeleton.Data.FindAnimation(stage1BGAnimationName).Duration;
+		float stage2BGAnimationDuration = backgroundAnimation.Skeleton.Data.FindAnimation(stage2BGAnimationName).Duration;
+		float stage3BGAnimationDuration = backgroundAnimation.Skeleton.Data.FindAnimation(stage3BGAnimationName).Duration;
+		float stage1EffectAnimationDuration = effectAnimation.Skeleton.Data.FindAnimation(stage1EffectAnimationName).Duration;
+		float stage2EffectAnimationDuration = effectAnimation.Skeleton.Data.FindAnimation(stage2EffectAnimationName).Duration;
+		float stage3EffectAnimationDuration = effectAnimation.Skeleton.Data.FindAnimation(stage3EffectAnimationName).Duration;
 
 		// Each stage lasts as long as the longer of its background and effect animations.
 		stage1Duration = (stage1BGAnimationDuration >= stage1EffectAnimationDuration) ? stage1BGAnimationDuration : stage1EffectAnimationDuration;
 		stage2Duration = (stage2BGAnimationDuration >= stage2EffectAnimationDuration) ? stage2BGAnimationDuration : stage2EffectAnimationDuration;
-		stage3Duration = (stage3BGAnimationDuration >= Est3EffectAnimationDuration) ? stage3BGAnimationDuration : Est3EffectAnimationDuration;
+		stage3Duration = (stage3BGAnimationDuration >= stage3EffectAnimationDuration) ? stage3BGAnimationDuration : stage3EffectAnimationDuration;
 	}
 
 	public void Confirm()
