@@ -21,7 +21,7 @@ public class DefaultLanguageSelectController : MonoBehaviour
     private int currLanguageNum;
 
 
-    public void Initinal(UnityAction confirmAction)
+    public void Initial(UnityAction confirmAction)
     {
         // 上一個按鈕
         languagePreviousButton.onClick.RemoveAllListeners();
@@ -48,12 +48,12 @@ public class DefaultLanguageSelectController : MonoBehaviour
 
 
         // 初始化語系清單
-        InitinalLanguageList();
+        InitialLanguageList();
 
     }
 
     #region Setup LanguageSetting 初始化
-    void InitinalLanguageList()
+    void InitialLanguageList()
     {
         ConstString languageType = ConstStringHelper.GetByID("LanguageName");
         languagesSetting = new List<string>();

@@ -48,16 +48,16 @@ public class FadingScreen : MonoBehaviour
 
         // The tween starts from the panel's current alpha, so a panel already at 1 only waits out
         // the fade time.
-        var tweener = DOTween.To(
+        var fadeInTweener = DOTween.To(
             () => LogoPanel.alpha,
             x => LogoPanel.alpha = x,
             1,
             inDuration
         );
-        tweener.PlayForward();
+        fadeInTweener.PlayForward();
 
         if (inWait)
-            yield return tweener.WaitForCompletion();
+            yield return fadeInTweener.WaitForCompletion();
         #endregion
 
         #region 停留
@@ -68,16 +68,16 @@ public class FadingScreen : MonoBehaviour
 
         #region 淡出
 
-        var tweener2 = DOTween.To(
+        var fadeOutTweener = DOTween.To(
             () => LogoPanel.alpha,
             x => LogoPanel.alpha = x,
             0,
             outDuration
         );
-        tweener2.PlayForward();
+        fadeOutTweener.PlayForward();
 
         if (outWait)
-            yield return tweener2.WaitForCompletion();
+            yield return fadeOutTweener.WaitForCompletion();
 
         #endregion
 

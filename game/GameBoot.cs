@@ -44,7 +44,7 @@ public class GameBoot : MonoBehaviour
         {
             bool confirmed = false;
             defaultLanguageSelectController.gameObject.SetActive(true);
-            defaultLanguageSelectController.Initinal(() => confirmed = true);
+            defaultLanguageSelectController.Initial(() => confirmed = true);
             yield return new WaitUntil(() => confirmed);
         }
 

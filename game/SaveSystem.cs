@@ -41,8 +41,7 @@ public static class SaveSystem
 #endif
     public static T LoadBinary<T>(string path)
     {
-        T value = SerializationUtility.DeserializeValue<T>(File.ReadAllBytes(path), DataFormat.Binary);
-        return value;
+        return SerializationUtility.DeserializeValue<T>(File.ReadAllBytes(path), DataFormat.Binary);
     }
 
     private static void DebugMessage(string msg)

@@ -163,10 +163,10 @@ public class SystemSettingController : MonoBehaviour
         view.bgmVolumeText.text = BgmVolume.ToString() + "%";
         view.soundVolumeText.text = SystemVolume.ToString() + "%";
 
-        // Must run before SetScrenAndLayerTitleText only in the sense that both read the stored
+        // Must run before SetScreenAndLayerTitleText only in the sense that both read the stored
         // language; the titles are re-read after every language change.
         LanguageNameInitialSetting();
-        SetScrenAndLayerTitleText();
+        SetScreenAndLayerTitleText();
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ public class SystemSettingController : MonoBehaviour
     /// </summary>
     private LocalSystemSetting GetCurrLocalSystemSetting()
     {
-        LocalSystemSetting returnVal = new LocalSystemSetting
+        return new LocalSystemSetting
         {
             extendedScreenSetting = extendedScreenSetting,
             BgmVolumeSetting = BgmVolume,
@@ -184,8 +184,6 @@ public class SystemSettingController : MonoBehaviour
             displayLayerSetting = displayLayerSetting,
             displayMenuEntranceLayerSetting = displayMenuEntranceLayerSetting
         };
-
-        return returnVal;
     }
 
 
@@ -407,7 +405,7 @@ public class SystemSettingController : MonoBehaviour
         view.languageSettingText.text = languagesName[num]; // 變更顯示語系
         // Only these four titles are refreshed here; other texts on the screen keep the old
         // language until they are rebuilt.
-        SetScrenAndLayerTitleText(); // 生成螢幕與顯示層次相關文字
+        SetScreenAndLayerTitleText(); // 生成螢幕與顯示層次相關文字
     }
 
 
@@ -454,7 +452,7 @@ public class SystemSettingController : MonoBehaviour
 
 
     // 顯示 螢幕設定標題 與 顯示層次設定標題 文字
-    private void SetScrenAndLayerTitleText()
+    private void SetScreenAndLayerTitleText()
     {
         view.screenSetTitleText.text = CommonUtility.GetDisplayText("ScreenSetTitle");
         view.layerSetTitleText.text = CommonUtility.GetDisplayText("LayerSetTitle");

@@ -19,7 +19,7 @@ public class SystemSettingControllerTutorial : MonoBehaviour
     void Shutdown(UnityEngine.EventSystems.PointerEventData pointerEventData)
     {
         // Only the left mouse button (button 0) acts; right and middle clicks are ignored.
-        if (pointerEventData.button != 0)
+        if (pointerEventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
         {
             return;
         }
@@ -43,7 +43,7 @@ public class SystemSettingControllerTutorial : MonoBehaviour
 
     private void EnterUserManualView(UnityEngine.EventSystems.PointerEventData pointerEventData)
     {
-        if (pointerEventData.button != 0)
+        if (pointerEventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
         {
             return;
         }

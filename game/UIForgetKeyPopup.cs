@@ -72,11 +72,11 @@ public class UIForgetKeyPopup : MonoBehaviour
         }
         else
         {
-            var tempDate = new List<MyListItemModel>();
+            var filteredModels = new List<MyListItemModel>();
             // StartsWith is case-sensitive, so "88" matches codes 886 and 880, and "Tai" matches
             // "Taiwan" but "tai" does not.
-            tempDate = models.Where(model => model.countryCode.code.ToString().StartsWith(value) || model.countryCode.Name_en.StartsWith(value)).ToList();
-            view.countryListAdapter.GenerateMyGroupListNode(tempDate);
+            filteredModels = models.Where(model => model.countryCode.code.ToString().StartsWith(value) || model.countryCode.Name_en.StartsWith(value)).ToList();
+            view.countryListAdapter.GenerateMyGroupListNode(filteredModels);
 
         }
     }
@@ -128,11 +128,11 @@ public class UIForgetKeyPopup : MonoBehaviour
 
     public void OnSendButtonClick()
     {
-        var forgetInput = view.GetAccountInput();
-        var nameInput = view.GetPhoneInput();
+        var accountInput = view.GetAccountInput();
+        var phoneInput = view.GetPhoneInput();
 
         // Guards against a click while either field is empty.
-        if (string.IsNullOrEmpty(forgetInput) || string.IsNullOrEmpty(nameInput))
+        if (string.IsNullOrEmpty(accountInput) || string.IsNullOrEmpty(phoneInput))
         {
             return;
         }
@@ -141,12 +141,12 @@ public class UIForgetKeyPopup : MonoBehaviour
         // give "886912345678".
         var countryCode = view.countryCodeText.text.Split('+')[1];
 
-        var phone = countryCode + nameInput;
+        var phone = countryCode + phoneInput;
 
         loadingBlockController.DisplayLoadingBlock(true);
         // The popup's resend button calls this handler again, so it re-reads the current inputs
         // rather than reusing these values.
-        StartCoroutine(ForgetAppKey(forgetInput, phone, OnSendButtonClick));
+        StartCoroutine(ForgetAppKey(accountInput, phone, OnSendButtonClick));
     }
 
     IEnumerator ForgetAppKey(string account, string phone, Action action = null)

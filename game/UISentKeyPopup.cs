@@ -31,7 +31,7 @@ public class UISentKeyPopup : MonoBehaviour
         sendAgainButton.onClick.AddListener(() => { Initial(); sendAgain?.Invoke(); sendAgainButton.gameObject.SetActive(false); });
         // Stopping coroutines on return halts the countdown, so resend cannot reappear while the
         // popup is closed.
-        returnButton.onClick.AddListener(() => { base.gameObject.SetActive(false); StopAllCoroutines(); sendAgainButton.gameObject.SetActive(false); });
+        returnButton.onClick.AddListener(() => { gameObject.SetActive(false); StopAllCoroutines(); sendAgainButton.gameObject.SetActive(false); });
         MessageText.text = CommonUtility.GetDisplayText("SMSSentHint");
         sendButtonText.text = CommonUtility.GetDisplayText("SendKeyAgainHint");
     }
@@ -73,10 +73,8 @@ public class UISentKeyPopup : MonoBehaviour
     /// </summary>
     string RemainingTimeText(int time)
     {
-        var result = "";
         var timeSpan = new TimeSpan(0, 0, time);
 
-        result += ((int)timeSpan.TotalSeconds).ToString();
-        return result;
+        return ((int)timeSpan.TotalSeconds).ToString();
     }
 }

@@ -140,7 +140,7 @@ public class WebApiManager : MonoBehaviour
         }
 
         /// Timeout(單位為秒)
-        public override int Timout
+        public override int Timeout
         {
             get { return 50; }
         }

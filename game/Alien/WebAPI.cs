@@ -21,7 +21,7 @@ namespace Alien
             public virtual int Retry { get { return 0; } }
             public virtual int RetryWait { get { return 0; } }
             /// <summary>Seconds; 0 waits without limit.</summary>
-            public virtual int Timout { get { return 0; } }
+            public virtual int Timeout { get { return 0; } }
             public virtual void Auth(UnityWebRequest www) { }
             public virtual void OnError(Error error, long respCode, string respText) { }
             public virtual void OnRequestStart(UnityWebRequest request) { }
@@ -78,7 +78,7 @@ namespace Alien
                         www.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(body));
                         www.SetRequestHeader("Content-Type", "application/json");
                     }
-                    www.timeout = p.Timout;
+                    www.timeout = p.Timeout;
                     p.Auth(www);
                     p.OnRequestStart(www);
                     yield return www.SendWebRequest();
